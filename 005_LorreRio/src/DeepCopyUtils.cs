@@ -1,0 +1,34 @@
+using System.IO;
+using System.Runtime.Serialization;
+
+namespace LorreRio
+{
+	static class DeepCopyUtils
+	{
+		/// <summary>
+		/// Copies by serializing to memory and reading back, so the result shares no references
+		/// with target. A null target throws.
+		/// </summary>
+		public static object DeepCopy(this object target)
+		{
+			object result;
+
+			DataContractSerializer bf = new DataContractSerializer(target.GetType());
+			var ms = new MemoryStream();
+
+			try
+			{
+				bf.WriteObject(ms, target);
+				// Rewinds the stream so reading starts at the written data.
+				ms.Position = 0;
+				result = bf.ReadObject(ms);
+
+				return result;
+			}
+			finally
+			{
+				ms.Close();
+			}
+		}
+	}
+}
