@@ -6,7 +6,7 @@ using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Authentication;
 using System.Text.RegularExpressions;
-using BUG.NorvaTor.Buffalo.Nas.BMailLib.Log;
+using ValbetiaAppLogLibrary;
 
 
 namespace BUG.NorvaTor.Buffalo.Nas.BMailLib
