@@ -11,6 +11,9 @@ using System.ServiceProcess;
 using System.Configuration.Install;
 using System.Threading;
 using System.Runtime.InteropServices;
+using BufAppLogLibrary = ValbetiaAppLogLibrary;
+using BufSettingFileLibrary = ValbetiaSettingFileLibrary;
+using BufTranslationEncode = IxmeRel.ValbetiaTranslationEncode;
 
 
 namespace IxmeRel
@@ -47,15 +50,15 @@ namespace IxmeRel
         private static BT_HDD_STATUS[] nowHddPresence;
         #endregion
         #region [ 定数 ]
-        const string EnableBufTranslationDebugLogPath = @"C:\Program Files (x86)\Vendorix\WSUtil\micon\bin\EnableBufTranslationDebugLog.txt";
-        const string miconaplPath = @"C:\Program Files (x86)\Vendorix\WSUtil\micon\bin\";
-        const string miconaplExeFile = miconaplPath + @"miconapl.exe";
+        static readonly string EnableBufTranslationDebugLogPath = Environment.GetEnvironmentVariable("ProgramFiles(x86)") + @"\ExampleVendor\WSUtil\micon\bin\EnableBufTranslationDebugLog.txt";
+        static readonly string miconaplPath = Environment.GetEnvironmentVariable("ProgramFiles(x86)") + @"\ExampleVendor\WSUtil\micon\bin\";
+        static readonly string miconaplExeFile = miconaplPath + @"miconapl.exe";
         const int TIMEOUT_MICONAPL = 5000;
         const int TIMEOUT_MICONAPL_CHECK_CYCLE = 100;
-        const string diskpartScriptFile = @"C:\Program Files (x86)\Vendorix\WSUtil\RAIDBuilder\scripts\rescan.txt";
-        const string diskpartListVolumeScriptFile = @"C:\Program Files (x86)\Vendorix\WSUtil\micon\bin\listvolume.txt";
-        const string diskpartListDiskScriptFile = @"C:\Program Files (x86)\Vendorix\WSUtil\micon\bin\listdisk.txt";
-        const string diskpartDetailDiskScriptFile = @"C:\Program Files (x86)\Vendorix\WSUtil\micon\bin\detaildisk{0}.txt";
+        static readonly string diskpartScriptFile = Environment.GetEnvironmentVariable("ProgramFiles(x86)") + @"\ExampleVendor\WSUtil\RAIDBuilder\scripts\rescan.txt";
+        static readonly string diskpartListVolumeScriptFile = Environment.GetEnvironmentVariable("ProgramFiles(x86)") + @"\ExampleVendor\WSUtil\micon\bin\listvolume.txt";
+        static readonly string diskpartListDiskScriptFile = Environment.GetEnvironmentVariable("ProgramFiles(x86)") + @"\ExampleVendor\WSUtil\micon\bin\listdisk.txt";
+        static readonly string diskpartDetailDiskScriptFile = Environment.GetEnvironmentVariable("ProgramFiles(x86)") + @"\ExampleVendor\WSUtil\micon\bin\detaildisk{0}.txt";
         const int TIMEOUT_DISKPART = 60000;
         const int TIMEOUT_DISKPART_CHECK_CYCLE = 100;
         #endregion
@@ -104,7 +107,7 @@ namespace IxmeRel
 
             string boardStr = "";
 
-            ini_imhere_interval = BufSettingFileLibrary.BufSettingFileMicon.items.lcdled.imHereLEDSpeed;
+            ini_imhere_interval = BufSettingFileLibrary.ValbetiaSettingFileMicon.items.lcdled.imHereLEDSpeed;
             if (ini_imhere_interval < 0)
             {
                 ini_imhere_interval = 1;

@@ -3,8 +3,6 @@ using System.Runtime.InteropServices;
 using System.Security.Permissions;
 using System.IO;							// for File
 
-using IxmeRel.Common;
-
 namespace IxmeRel
 {
 	////////////////////////////////////////////////////////////////////////

@@ -2,6 +2,8 @@ using System.ComponentModel;
 using System.Runtime.InteropServices;
 using System.ServiceProcess;
 using System.Threading;
+using RegistrationServices = ComRuntime.RegistrationServices;
+using ValbetiaTranslation = IxmeRel.BufTranslation;
 
 
 namespace IxmeRel

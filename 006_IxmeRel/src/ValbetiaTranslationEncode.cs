@@ -172,7 +172,7 @@ namespace IxmeRel
             string result = "";
             string temp;
 
-            // There are eight fields per physical drive, in this order. productName is free text
+            // There are nine fields per physical drive, in this order. productName is free text
             // and sits between fixed fields, so a comma inside it shifts rawSize.
             foreach (BT_MCI_PD_INFORMATION pi in _pi)
             {
@@ -188,6 +188,8 @@ namespace IxmeRel
                 temp += pi.state;
                 temp += SEPARATE;
                 temp += pi.isLogicalDrive;
+                temp += SEPARATE;
+                temp += pi.logicalDriveDiskGroup;
                 temp += SEPARATE;
                 temp += pi.productName;
                 temp += SEPARATE;
