@@ -174,7 +174,7 @@ namespace BUG.NorvaTor.Buffalo.Nas.BMailLib
             }
             while (
                    !receivedMessage.EndsWith("\r\n") ||             // SMTP の返信は CRLF で終わると規定されている
-                  Regex.IsMatch(receivedMessage, @"^\d{3}-[^\r\n]*\r\n$")              // 550-" の様な形は複数回受け取る必要がある
+                  Regex.IsMatch(receivedMessage, @"(^|\n)\d{3}-[^\r\n]*\r\n$")              // 550-" の様な形は複数回受け取る必要がある
                   );
             memSt.Close();
 
@@ -244,20 +244,23 @@ namespace BUG.NorvaTor.Buffalo.Nas.BMailLib
             //      このメソッドを呼び出す前に Stream が読み取り可能であるか書き込み可能である必要がある。
             catch (Exception e)
             {
-                Logger.Notice("              IsAuthenticated" + sslStream.IsAuthenticated.ToString());
-                Logger.Notice("                  IsEncrypted" + sslStream.IsEncrypted.ToString());
-                Logger.Notice("      IsMutuallyAuthenticated" + sslStream.IsMutuallyAuthenticated.ToString());
-                Logger.Notice("                     IsServer" + sslStream.IsServer.ToString());
-                Logger.Notice("                     IsSigned" + sslStream.IsSigned.ToString());
+                if (sslStream.IsAuthenticated)     // 認証に失敗した SslStream のプロパティは例外を投げる
+                {
+                    Logger.Notice("              IsAuthenticated" + sslStream.IsAuthenticated.ToString());
+                    Logger.Notice("                  IsEncrypted" + sslStream.IsEncrypted.ToString());
+                    Logger.Notice("      IsMutuallyAuthenticated" + sslStream.IsMutuallyAuthenticated.ToString());
+                    Logger.Notice("                     IsServer" + sslStream.IsServer.ToString());
+                    Logger.Notice("                     IsSigned" + sslStream.IsSigned.ToString());
 
-                // Microsoftクラスライブラリの「SslStream クラス」のプロパティ
-                Logger.Notice("Security protocol");
-                Logger.Notice("                  SslProtocol" + sslStream.SslProtocol.ToString());
+                    // Microsoftクラスライブラリの「SslStream クラス」のプロパティ
+                    Logger.Notice("Security protocol");
+                    Logger.Notice("                  SslProtocol" + sslStream.SslProtocol.ToString());
 
-                // Microsoftクラスライブラリの「SslStream クラス」のプロパティ
-                Logger.Notice("Key Exchange Algorithm-Strength");
-                Logger.Notice("         KeyExchangeAlgorithm" + sslStream.KeyExchangeAlgorithm.ToString());
-                Logger.Notice("            KeyExchengeStrength" + sslStream.KeyExchangeStrength.ToString());
+                    // Microsoftクラスライブラリの「SslStream クラス」のプロパティ
+                    Logger.Notice("Key Exchange Algorithm-Strength");
+                    Logger.Notice("         KeyExchangeAlgorithm" + sslStream.KeyExchangeAlgorithm.ToString());
+                    Logger.Notice("            KeyExchengeStrength" + sslStream.KeyExchangeStrength.ToString());
+                }
 
                 sslStream.Close();
                 Close();
@@ -275,7 +278,6 @@ namespace BUG.NorvaTor.Buffalo.Nas.BMailLib
             Logger.Notice("      CipherAlgorithm = " + sslStream.CipherAlgorithm.ToString());
             Logger.Notice("       CipherStrength = " + sslStream.CipherStrength.ToString());
             Logger.Notice("        HashAlgorithm = " + sslStream.HashAlgorithm.ToString());
-            Logger.Notice("         HashStrength = " + sslStream.HashStrength.ToString());
             Logger.Notice(" KeyExchangeAlgorithm = " + sslStream.KeyExchangeAlgorithm.ToString());
             Logger.Notice("  KeyExchangeStrength = " + sslStream.KeyExchangeStrength.ToString());
 
