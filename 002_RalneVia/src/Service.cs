@@ -21,7 +21,7 @@ using LorreRio;
 
 namespace RalneVia {
 	public class Service : ServiceBase {
-		private const string EnableRalneViaDebugLogPath = "C:\\Program Files (x86)\\Vendor\\WSUtil\\micon\\bin\\EnableRalneViaDebugLog.txt";
+		private static readonly string EnableRalneViaDebugLogPath = Environment.GetEnvironmentVariable("ProgramFiles(x86)") + "\\ExampleVendor\\WSUtil\\micon\\bin\\EnableRalneViaDebugLog.txt";
 		private const int SERVICE_ACCEPT_PRESHUTDOWN = 0x100;
 		private const int SERVICE_CONTROL_PRESHUTDOWN = 0xf;
 
@@ -162,7 +162,7 @@ namespace RalneVia {
 			try{
 				// Windowsのシャットダウン
 				Process.Start(new ProcessStartInfo(){
-					FileName = "C:\\Program Files (x86)\\Vendor\\WSUtil\\micon\\bin\\shutdown.exe",
+					FileName = Environment.GetEnvironmentVariable("ProgramFiles(x86)") + "\\ExampleVendor\\WSUtil\\micon\\bin\\shutdown.exe",
 					Arguments = "shutdown",
 					CreateNoWindow = true,
 					UseShellExecute = false
@@ -184,7 +184,7 @@ namespace RalneVia {
 				}
 				settingFileWatcher = new FileSystemWatcher();
 
-				settingFileWatcher.Path = "C:\\Program Files (x86)\\Vendor\\WSUtil\\micon\\etc\\";
+				settingFileWatcher.Path = Environment.GetEnvironmentVariable("ProgramFiles(x86)") + "\\ExampleVendor\\WSUtil\\micon\\etc\\";
 				settingFileWatcher.Filter = "micon.xml";
 				settingFileWatcher.NotifyFilter = (NotifyFilters.FileName | NotifyFilters.LastWrite);
 
@@ -197,7 +197,7 @@ namespace RalneVia {
 				}
 				errorActionFileWatcher = new FileSystemWatcher();
 
-				errorActionFileWatcher.Path = "C:\\Program Files (x86)\\Vendor\\WSUtil\\micon\\etc\\";
+				errorActionFileWatcher.Path = Environment.GetEnvironmentVariable("ProgramFiles(x86)") + "\\ExampleVendor\\WSUtil\\micon\\etc\\";
 				errorActionFileWatcher.Filter = "ErrorAction.xml";
 				errorActionFileWatcher.NotifyFilter = (NotifyFilters.FileName | NotifyFilters.LastWrite);
 
@@ -210,7 +210,7 @@ namespace RalneVia {
 				}
 				lcdFreeMessageFileWatcher = new FileSystemWatcher();
 
-				lcdFreeMessageFileWatcher.Path = "C:\\Program Files (x86)\\Vendor\\WSUtil\\micon\\var\\";
+				lcdFreeMessageFileWatcher.Path = Environment.GetEnvironmentVariable("ProgramFiles(x86)") + "\\ExampleVendor\\WSUtil\\micon\\var\\";
 				lcdFreeMessageFileWatcher.Filter = "lcdmsglist.txt";
 				lcdFreeMessageFileWatcher.NotifyFilter = (NotifyFilters.FileName | NotifyFilters.LastWrite);
 

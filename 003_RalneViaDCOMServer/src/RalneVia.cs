@@ -2,7 +2,9 @@ using System;
 using System.Runtime.InteropServices;
 
 using LorreRio;
-using BufErrorStructLibrary;
+using ValbetiaErrorStructLibrary;
+using BufNamedPipeClient = ValbetiaErrorStructLibrary.ValbetiaNamedPipeClient;
+using BufErrorStructDetailSerializable = ValbetiaErrorStructLibrary.ValbetiaErrorStructDetailSerializable;
 
 //-------------------------------------------------------------
 // 説明

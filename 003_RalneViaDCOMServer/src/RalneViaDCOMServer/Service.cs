@@ -6,6 +6,7 @@ using System.Text;                      // ASCIIEncoding
 using System.Configuration.Install;
 using System.ComponentModel;
 using System.IO.Pipes;
+using RegistrationServices = ComRuntime.RegistrationServices;
 
 namespace RalneViaDCOMServer
 {
