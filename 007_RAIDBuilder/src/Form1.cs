@@ -9,7 +9,8 @@ using System.Diagnostics;
 using System.Threading;
 using RAIDBuilder.Properties;
 using System.Management;
-using BufTranslationLibrary;
+using ValbetiaTranslationLibrary;
+using BufTranslationLibrary = ValbetiaTranslationLibrary;
 
 namespace RAIDBuilder
 {
@@ -131,7 +132,8 @@ namespace RAIDBuilder
             }
             finally
             {
-                if (bif != null)
+                // An object that the COM runtime stand-in gives is no COM object and has nothing to release.
+                if (bif != null && System.Runtime.InteropServices.Marshal.IsComObject(bif))
                 {
                     // The COM reference is released on every path, including when getMaxHdd fails.
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(bif);
@@ -186,9 +188,8 @@ namespace RAIDBuilder
             button2.Text = Language.m_lang.GetLangText("IDS_Button_Cancel");
             button3.Text = Language.m_lang.GetLangText("IDS_Button_Rescan");
 
-            // Make formal instance of Form
-            Form1 frm1 = new Form1();
-            frm1.ShowInTaskbar = true;
+            // Show the form in the taskbar
+            ShowInTaskbar = true;
             Activate();
         }
 
@@ -1128,7 +1129,7 @@ namespace RAIDBuilder
             }
 
             int scsiBus = Convert.ToInt32(tag[0]);
-            powerOffBase = "C:\\Program Files (x86)\\ExampleVendor\\WSUtil\\micon\\etc\\hdoff-";
+            powerOffBase = Environment.GetEnvironmentVariable("ProgramFiles(x86)") + "\\ExampleVendor\\WSUtil\\micon\\etc\\hdoff-";
             // There is one marker file per bay, named with the 1-based bay number: bus 0 gives
             // hdoff-1. If the file exists, the bay is switched off.
             powerOffFile = powerOffBase + (scsiBus + 1).ToString();
@@ -1281,7 +1282,7 @@ namespace RAIDBuilder
             // Remove the power off marks
             for (int m = 0; m < turnedOnCount; m++)
             {
-                powerOffFile = "C:\\Program Files (x86)\\ExampleVendor\\WSUtil\\micon\\etc\\hdoff-" + turnedOn[m];
+                powerOffFile = Environment.GetEnvironmentVariable("ProgramFiles(x86)") + "\\ExampleVendor\\WSUtil\\micon\\etc\\hdoff-" + turnedOn[m];
                 // File.Delete does nothing when the marker file is already gone.
                 File.Delete(powerOffFile);
             }
@@ -2022,7 +2023,8 @@ namespace RAIDBuilder
             string batPath = folderPath + "\\scripts\\_ImportBCD.bat";
             // Step 2 imports the BCD store from the system disk's EFI partition. Each batch file
             // echoes %ERRORLEVEL% as its last line so RunAndGetErrorWithErrorLevel can judge it; a
-            // non-empty result is a failure.
+            // failing bcdedit ends the batch before that line (|| exit /b), so its message is the
+            // last line instead. A non-empty result is a failure.
             if (!CreateBatfile_ImportBCD(batPath))
             {
                 //Remove the work volume letters
@@ -3022,7 +3024,9 @@ namespace RAIDBuilder
 
             System.Diagnostics.Process proc1 = new System.Diagnostics.Process();
 
-            proc1.StartInfo.FileName = filePath;
+            // cmd runs the batch file, as Windows does when a .bat is started.
+            proc1.StartInfo.FileName = "cmd.exe";
+            proc1.StartInfo.Arguments = "/c \"" + filePath + "\"";
             proc1.StartInfo.CreateNoWindow = true;
             // UseShellExecute must be false for the redirection to work. The parameterless
             // WaitForExit also waits for the asynchronous stdout reads to finish, so sbProcOutput
@@ -3251,7 +3255,7 @@ namespace RAIDBuilder
                 w.WriteLine("@echo off");
 
                 //0
-                w.WriteLine("bcdedit.exe /import " + letterSystem + ":\\EFI\\Microsoft\\Boot\\BCD /clean");
+                w.WriteLine("bcdedit.exe /import " + letterSystem + ":\\EFI\\Microsoft\\Boot\\BCD /clean || exit /b");
                 w.WriteLine("timeout /T 1 >null");
                 // The final echo gives RunAndGetErrorWithErrorLevel the last line it checks.
                 w.WriteLine("echo %ERRORLEVEL%");
@@ -3288,7 +3292,7 @@ namespace RAIDBuilder
                 w.WriteLine("@echo off");
 
                 //0
-                w.WriteLine("bcdedit.exe /enum all /v");
+                w.WriteLine("bcdedit.exe /enum all /v || exit /b");
                 w.WriteLine("timeout /T 1 >null");
                 w.WriteLine("echo %ERRORLEVEL%");
 
@@ -3328,7 +3332,7 @@ namespace RAIDBuilder
                     // /f.
                     foreach (string guid in lstWinBootMgr)
                     {
-                        w.WriteLine("bcdedit.exe /delete {" + guid + "} /f");
+                        w.WriteLine("bcdedit.exe /delete {" + guid + "} /f || exit /b");
                         w.WriteLine("timeout /T 1 >null");
                     }
                 }
@@ -3338,7 +3342,7 @@ namespace RAIDBuilder
                 {
                     foreach (string guid in lstWinResume)
                     {
-                        w.WriteLine("bcdedit.exe /delete {" + guid + "}");
+                        w.WriteLine("bcdedit.exe /delete {" + guid + "} || exit /b");
                         w.WriteLine("timeout /T 1 >null");
                     }
                 }
@@ -3348,7 +3352,7 @@ namespace RAIDBuilder
                 {
                     foreach (string guid in lstWinRecovery)
                     {
-                        w.WriteLine("bcdedit.exe /delete {" + guid + "}");
+                        w.WriteLine("bcdedit.exe /delete {" + guid + "} || exit /b");
                         w.WriteLine("timeout /T 1 >null");
                     }
                 }
@@ -3358,7 +3362,7 @@ namespace RAIDBuilder
                 {
                     foreach (string guid in lstWinSrv2012)
                     {
-                        w.WriteLine("bcdedit.exe /delete {" + guid + "}");
+                        w.WriteLine("bcdedit.exe /delete {" + guid + "} || exit /b");
                         w.WriteLine("timeout /T 1 >null");
                     }
                 }
@@ -3505,10 +3509,10 @@ namespace RAIDBuilder
 
                 //bcd guid
                 if(isRepairePrimary == true){
-                    w.WriteLine("bcdedit.exe /copy {" + guid + "} /d \"" + keyWindowsBootManager + "\"");
+                    w.WriteLine("bcdedit.exe /copy {" + guid + "} /d \"" + keyWindowsBootManager + "\" || exit /b");
                     w.WriteLine("timeout /T 1 >null");
                 }else{
-                    w.WriteLine("bcdedit.exe /copy {" + guid + "} /d \"" + keyWindowsBootManagerClone + "\"");
+                    w.WriteLine("bcdedit.exe /copy {" + guid + "} /d \"" + keyWindowsBootManagerClone + "\" || exit /b");
                     w.WriteLine("timeout /T 1 >null");
                 }
 
@@ -3545,26 +3549,26 @@ namespace RAIDBuilder
                 w.WriteLine("@echo off");
 
                 //Microsoft Windows Boot Manager
-                w.WriteLine("bcdedit.exe /set {" + guidBootMgrCopied + "} device partition=" + letterMirror + ":");
+                w.WriteLine("bcdedit.exe /set {" + guidBootMgrCopied + "} device partition=" + letterMirror + ": || exit /b");
                 w.WriteLine("timeout /T 1 >null");
 
                 //Display order and default entry
-                w.WriteLine("bcdedit.exe /set {" + guidBootMgrCopied + "} displayorder {" + guidWinSvr2012SecPlex + "}");
+                w.WriteLine("bcdedit.exe /set {" + guidBootMgrCopied + "} displayorder {" + guidWinSvr2012SecPlex + "} || exit /b");
                 w.WriteLine("timeout /T 1 >null");
-                w.WriteLine("bcdedit.exe /set {" + guidBootMgrCopied + "} default {" + guidWinSvr2012SecPlex + "}");
+                w.WriteLine("bcdedit.exe /set {" + guidBootMgrCopied + "} default {" + guidWinSvr2012SecPlex + "} || exit /b");
                 w.WriteLine("timeout /T 1 >null");
 
                 // guidWinBootMgr keeps only the plain OS entry in its menu. The firmware order set
                 // at the end lists it before the copy.
-                w.WriteLine("bcdedit.exe /set {" + guidWinBootMgr + "} displayorder {" + guidWinSvr2012 + "}");
+                w.WriteLine("bcdedit.exe /set {" + guidWinBootMgr + "} displayorder {" + guidWinSvr2012 + "} || exit /b");
                 w.WriteLine("timeout /T 1 >null");
 
                 //Resume object
                 if (guidWinResumeSecPlex != BCDENTRY_DUMMY)
                 {
-                    w.WriteLine("bcdedit.exe /set {" + guidBootMgrCopied + "} resumeobject {" + guidWinResumeSecPlex + "}");
+                    w.WriteLine("bcdedit.exe /set {" + guidBootMgrCopied + "} resumeobject {" + guidWinResumeSecPlex + "} || exit /b");
                     w.WriteLine("timeout /T 1 >null");
-                    w.WriteLine("bcdedit.exe /set {" + guidWinSvr2012SecPlex + "} resumeobject {" + guidWinResumeSecPlex + "}");
+                    w.WriteLine("bcdedit.exe /set {" + guidWinSvr2012SecPlex + "} resumeobject {" + guidWinResumeSecPlex + "} || exit /b");
                     w.WriteLine("timeout /T 1 >null");
                 }
 
@@ -3574,22 +3578,22 @@ namespace RAIDBuilder
                     // When bay 1 was rebuilt, the new plex's entries carry the doubled
                     // secondary-plex names. They get the plain descriptions, so the disk in bay 1
                     // keeps the plain names.
-                    w.WriteLine("bcdedit.exe /set {" + guidWinSvr2012SecPlex + "} description \"" + keyWindowsServer2012 + "\"");
+                    w.WriteLine("bcdedit.exe /set {" + guidWinSvr2012SecPlex + "} description \"" + keyWindowsServer2012 + "\" || exit /b");
                     w.WriteLine("timeout /T 1 >null");
                     if (guidWinResumeSecPlex != BCDENTRY_DUMMY)
                     {
-                        w.WriteLine("bcdedit.exe /set {" + guidWinResumeSecPlex + "} description \"" + keyWindowsResumeApp + "\"");
+                        w.WriteLine("bcdedit.exe /set {" + guidWinResumeSecPlex + "} description \"" + keyWindowsResumeApp + "\" || exit /b");
                         w.WriteLine("timeout /T 1 >null");
                     }
                     if (guidWinRecoverySecPlex != BCDENTRY_DUMMY)
                     {
-                        w.WriteLine("bcdedit.exe /set {" + guidWinRecoverySecPlex + "} description \"" + keyWindowsRecovery + "\"");
+                        w.WriteLine("bcdedit.exe /set {" + guidWinRecoverySecPlex + "} description \"" + keyWindowsRecovery + "\" || exit /b");
                         w.WriteLine("timeout /T 1 >null");
                     }
                 }
 
                 //Boot order of the firmware
-                w.WriteLine("bcdedit.exe /set {fwbootmgr} displayorder {" + guidWinBootMgr + "} {" + guidBootMgrCopied + "}");
+                w.WriteLine("bcdedit.exe /set {fwbootmgr} displayorder {" + guidWinBootMgr + "} {" + guidBootMgrCopied + "} || exit /b");
                 w.WriteLine("timeout /T 1 >null");
 
                 //End

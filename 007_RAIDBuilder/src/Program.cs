@@ -1,0 +1,21 @@
+using System;
+using System.Windows.Forms;
+
+namespace RAIDBuilder
+{
+    static class Program
+    {
+        /// <summary>
+        /// The main entry point. The language file is opened first, because the constructor of
+        /// Form1 already reads its texts.
+        /// </summary>
+        [STAThread]
+        static void Main()
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            Language.m_lang.Open(Language.FILE_NAME);
+            Application.Run(new Form1());
+        }
+    }
+}
