@@ -69,8 +69,8 @@ namespace Replication
                 return false;
             }
 
-            // The rsync path is fixed, so a Cygwin install elsewhere fails here with event 1014.
-            if (!File.Exists("C:\\cygwin\\bin\\rsync.exe"))
+            // The rsync path comes from the rsync setting (RsyncSetting.Rsync_Path); a missing file fails here with event 1014.
+            if (!File.Exists(RsyncSetting.Rsync_Path))
             {
                 this.error_log = "not find rsync";
                 End_Log_Creat();
@@ -85,7 +85,7 @@ namespace Replication
 
                 // プロセスのスタートアップ情報の作成
                 // プロセスの実行ファイルを指定する
-                p.StartInfo.FileName = "C:\\cygwin\\bin\\rsync.exe";
+                p.StartInfo.FileName = RsyncSetting.Rsync_Path;
 
                 // プロセスの開始のためにウィンドウを作成しない
                 p.StartInfo.CreateNoWindow = true;
@@ -298,7 +298,7 @@ namespace Replication
                     Ret = false;
                 }
 
-                else if (str.IndexOf("@ERROR: auth failed on module test") >= 0)
+                else if (str.IndexOf("@ERROR: auth failed on module") >= 0)
                 {
                     EventUtil.Error(EventStr.Error_Source_Names, EventStr.EventID_1000[5] + "\r\nSource:" + Rsync_Data.Replication_List[NowTask].My_Folder_Path + "\r\nDestination:" + Rsync_Data.Replication_List[NowTask].Send_Host_Name + "\r\n" + str, 1005);
                     Ret = false;

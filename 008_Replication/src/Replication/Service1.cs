@@ -65,6 +65,7 @@ namespace Replication
                 RsyncModule.LCD_Display.LCD_Error_display();
                 Environment.Exit(-1);
             }
+            Rep_Thre.EventStr = EventStr;
 
             if (!Directory.Exists(DataList.ProgramFiles_Path() + "\\ExampleVendor\\WSUtil\\Backup_Replication"))
             {

@@ -29,7 +29,7 @@ namespace RsyncModule
 
         public static void Error(string _source, string _msg, int _id)
         {
-            EventUtil.Info(_source, _msg, _id);
+            EventUtil.WriteEventLog(EventLogEntryType.Error, _source, _msg, _id);
         }
 
         public static void Warning(string _source, string _msg, int _id)
