@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using LorreRio;
-using BufSettingFileLibrary;
-using BufTranslationLibrary;
+using BufSettingFileMicon = ValbetiaSettingFileLibrary.ValbetiaSettingFileMicon;
+using ValbetiaTranslationLibrary;
 
 namespace ZenriTec
 {

@@ -1,5 +1,5 @@
 using System.ServiceProcess; 
-using BufSettingFileLibrary;
+using ValbetiaSettingFileLibrary;
 using LanguageXML;
 
 namespace ZenriTec

@@ -21,9 +21,9 @@ namespace ZenriTec
 {
     public class Service : ServiceBase
     {
-        const string VarFolderPath = @"C:\Program Files (x86)\BUFFALO\WSUtil\micon\var\";
-        const string DisableCheckBrokenHddPath = @"C:\Program Files (x86)" + @"\BUFFALO\WSUtil\micon\bin\DisableCheckBrokenHdd.txt";
-        const string EnableZenriTecDebugLogPath = @"C:\Program Files (x86)" + @"\BUFFALO\WSUtil\micon\bin\EnableZenriTecDebugLog.txt";
+        static readonly string VarFolderPath = Environment.GetEnvironmentVariable("ProgramFiles(x86)") + @"\ExampleVendor\WSUtil\micon\var\";
+        static readonly string DisableCheckBrokenHddPath = Environment.GetEnvironmentVariable("ProgramFiles(x86)") + @"\ExampleVendor\WSUtil\micon\bin\DisableCheckBrokenHdd.txt";
+        static readonly string EnableZenriTecDebugLogPath = Environment.GetEnvironmentVariable("ProgramFiles(x86)") + @"\ExampleVendor\WSUtil\micon\bin\EnableZenriTecDebugLog.txt";
         const string REG_ENTORY_BROKENHDD = @"HKEY_LOCAL_MACHINE\SOFTWARE\BUFFALO\BUFSERVICE\BROKENHDD";
 
         static readonly SettingMiconFanSpeed MiconFanSpeed = ValbetiaSettingFileMicon.items.fanspeed;
@@ -366,7 +366,7 @@ namespace ZenriTec
                     return;
                 }
                 settingFileWatcher = new FileSystemWatcher();
-                settingFileWatcher.Path = @"C:\Program Files (x86)\BUFFALO\WSUtil\micon\etc\";
+                settingFileWatcher.Path = Environment.GetEnvironmentVariable("ProgramFiles(x86)") + @"\ExampleVendor\WSUtil\micon\etc\";
 
                 settingFileWatcher.Filter = "micon.xml";
 
@@ -471,6 +471,7 @@ namespace ZenriTec
             {
                 lock (this.nasInfo)
                 {
+                    DoCheckDiskErrorEventLog(e);
                 }
             }
             catch (Exception ex)
@@ -1272,10 +1273,7 @@ namespace ZenriTec
                     errorSectorDrives = softStatus.DoScanError(wrapper);
                 }
 
-                if(!hasRAIDCard)
-                {
-                    diskCom.DoScan((uint)maxHdd);
-                }
+                diskCom.DoScan((uint)maxHdd);
                 bool E30AlreadyExists = false, E30 = false, E90 = false;
                 bool ErrHdIsRebuild = false;
                 bool errHdLDIsAssigned = false;

@@ -9,8 +9,9 @@ using System.Security.AccessControl;
 using System.Security.Principal;
 using System.Management;
 using LanguageXML;
-using BufWinInfoLibrary;
-using BufAppLogLibrary;
+using BufWinInfo = ValbetiaWinInfoLibrary.ValbetiaWinInfo;
+using ValbetiaWinInfoLibrary;
+using ValbetiaAppLogLibrary;
 
 namespace ZenriTec
 {
@@ -84,8 +85,8 @@ namespace ZenriTec
         private const string UPDATED_ALWAYS = "Always";
         private const string UPDATED_Offline = "Offline";
 
-        private const string execPath = @"C:\Program Files (x86)\VENDORCO\WSUtil\micon\bin\";
-        private const string execFile = @"C:\Program Files (x86)\VENDORCO\WSUtil\micon\bin\smartctl.exe";
+        private static readonly string execPath = Environment.GetEnvironmentVariable("ProgramFiles(x86)") + @"\ExampleVendor\WSUtil\micon\bin\";
+        private static readonly string execFile = Environment.GetEnvironmentVariable("ProgramFiles(x86)") + @"\ExampleVendor\WSUtil\micon\bin\smartctl.exe";
 
         /// <summary>
         /// Milliseconds to wait for smartctl to exit after its output has been read.
@@ -457,7 +458,7 @@ namespace ZenriTec
             {
                 // Dummy file check
                 int val = (int)_hddNo + 1;
-                string fname = @"C:\Program Files (x86)\VENDORCO\WSUtil\micon\bin\smart_log" + val + ".txt";
+                string fname = Environment.GetEnvironmentVariable("ProgramFiles(x86)") + @"\ExampleVendor\WSUtil\micon\bin\smart_log" + val + ".txt";
                 if (File.Exists(fname))
                 {
                     StreamReader sr = new StreamReader(fname, Encoding.GetEncoding("Shift_JIS"));

@@ -2,10 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using BufTranslationLibrary;
+using BufTranslationWrapper = ValbetiaTranslationLibrary.ValbetiaTranslationWrapper;
 using LorreRio;
 using System.Management;
-using BufSettingFileLibrary;
+using ValbetiaSettingFileLibrary;
+using BufAppLogLibrary = ValbetiaAppLogLibrary;
 using LanguageXML;
 using System.Text.RegularExpressions;
 

@@ -23,6 +23,8 @@ namespace LorreRio
 		/// 定義はないけどとりあえずおいておく。
 		/// </summary>
 		Terminate = 2,
+		Start = Init,
+		End = Terminate,
 	} // end public enum DashboardCommandType
 
 	/// <summary>
@@ -39,6 +41,7 @@ namespace LorreRio
 		/// System is normal.
 		/// </summary>
 		Normal,
+		Warn = Normal,
 
 		/// <summary>
 		/// System caused an error.
