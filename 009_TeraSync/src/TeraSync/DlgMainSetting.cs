@@ -10,6 +10,8 @@ using System.Text;
 using System.Windows.Forms;
 using System.Resources;
 using LanguageXML;
+using RsyncModule;
+using ServiceController = ServiceManager.ServiceController;
 
 namespace TeraSync
 {
@@ -237,7 +239,7 @@ namespace TeraSync
 			m_ListObj.Backup_List_Read(false);
 
 			//エラーメッセージ定義ファイル読み込み
-			string errorXmlPath = DataList.ProgramFiles_Path() + @"\SampleVendor\WSUtil\Backup_Replication\err\TeraSync.xml";
+			string errorXmlPath = DataList.ProgramFiles_Path() + @"\ExampleVendor\WSUtil\Backup_Replication\err\TeraSync.xml";
 			// A missing or unreadable error-message file is reported, but the dialog still opens.
 			if (!File.Exists(errorXmlPath))
 			{
@@ -411,7 +413,7 @@ namespace TeraSync
 							{
 								rsync_end = true;
 								Process rsyncProc = new Process();
-								rsyncProc.StartInfo.FileName = @"C:\cygwin\bin\rsync.exe";
+								rsyncProc.StartInfo.FileName = RsyncModule.RsyncSetting.Rsync_Path;
 								rsyncProc.StartInfo.CreateNoWindow = true;
 								rsyncProc.StartInfo.UseShellExecute = false;
 								rsyncProc.StartInfo.RedirectStandardInput = false;
@@ -458,7 +460,7 @@ namespace TeraSync
 									success = Rsync_Com.Error_Code_Check(error_log, srcPath, targetPath, EventStr);
 									if (success)
 									{
-										continue;
+										break;
 									}
 									//リトライ間隔待機
 									sleeptimer = null;

@@ -5,6 +5,7 @@ using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using LanguageXML;
+using RsyncModule;
 
 namespace TeraSync
 {
@@ -59,7 +60,7 @@ namespace TeraSync
         /// <summary>
         /// データ保存完了フラグ
         /// </summary>
-        private static bool End_Save_Flag = false;
+        private bool End_Save_Flag = false;
 
         /// <summary>
         /// コンストラクタ
@@ -1393,9 +1394,8 @@ namespace TeraSync
         /// </summary>
         private void DlgSettingBackupMode_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // End_Save_Flag is static and shared by all instances of this dialog, and this class
-            // only ever sets it to true. Until then, both Cancel and the title-bar close ask for
-            // confirmation.
+            // End_Save_Flag is set only by a successful save of this dialog. Until then, both
+            // Cancel and the title-bar close ask for confirmation.
             if (!End_Save_Flag)
             {
                 DialogResult result = MessageBox.Show(cLanguage.GetLangText("Msg_Warning_06"), cLanguage.GetLangText("Msg_Title_Error"), MessageBoxButtons.OKCancel, MessageBoxIcon.Warning);

@@ -1,6 +1,7 @@
 namespace TeraSync
 {
     using LanguageXML;
+    using RsyncModule;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
@@ -8,6 +9,7 @@ namespace TeraSync
     using System.ServiceProcess;
     using System.Threading;
     using System.Windows.Forms;
+    using ServiceController = ServiceManager.ServiceController;
 
     public class DlgWait_ls_sonar : Form
     {
