@@ -1,0 +1,201 @@
+extern alias terasync;
+extern alias replication;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using LanguageXML;
+using terasync::RsyncModule;
+using terasync::TeraSync;
+using Xunit;
+using ListFile = replication::RsyncModule.ListFile;
+using ReplicationData = replication::RsyncModule.DataList;
+
+namespace WSUtil.Tests
+{
+    [Collection("Install")]
+    public class TeraSyncTests
+    {
+        private static readonly string Root = Path.Combine(Path.GetTempPath(), "TeraSyncTests");
+        private static readonly string Folder = Root + "/ExampleVendor/WSUtil/Backup_Replication/";
+
+        private static CLanguage Install()
+        {
+            if (Directory.Exists(Root))
+            {
+                Directory.Delete(Root, true);
+            }
+            Directory.CreateDirectory(Root + "/src/docs/sub");
+            Environment.SetEnvironmentVariable("ProgramFiles(x86)", Root);
+            Environment.SetEnvironmentVariable("MONO_IOMAP", "all");
+            Environment.SetEnvironmentVariable("PATH", AppDomain.CurrentDomain.BaseDirectory + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+            CLanguage language = new CLanguage();
+            Assert.Equal(0, language.Open("TeraSync.xml"));
+            DataList list = new DataList(language);
+            list.FileCheck();
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../install/ExampleVendor/WSUtil/Backup_Replication/rsync.ini"), Folder + "rsync.ini");
+            return language;
+        }
+
+        private static T Field<T>(object obj, string name)
+        {
+            return (T)obj.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(obj);
+        }
+
+        /// <summary>Fills the task dialog's fields as a user does, then runs its Set_Data.</summary>
+        private static int SetData(DlgSettingBackupMode dialog, string name, BackupTask.JOBUNIT unit)
+        {
+            dialog.s_TaskName = name;
+            Field<ComboBox>(dialog, "m_CboRunningUnitList").SelectedIndex = (int)unit;
+            object[] args = { 0 };
+            typeof(DlgSettingBackupMode).GetMethod("Set_Data", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, args);
+            return (int)args[0];
+        }
+
+        private static TaskScheduler.BackupTaskStatus WaitForRun(string name, bool errorRetry)
+        {
+            TaskScheduler.BackupTaskStatus status = TaskScheduler.BackupTaskStatus.Task_Wait;
+            for (int i = 0; i < 200 && (status == TaskScheduler.BackupTaskStatus.Task_Wait || status == TaskScheduler.BackupTaskStatus.Task_Run); i++)
+            {
+                Thread.Sleep(100);
+                status = new TaskScheduler().GetTaskStatus(name, errorRetry);
+            }
+            return status;
+        }
+
+        [Fact]
+        public void SavedTaskGetsListEntryBatchFilePatternsAndScheduledTask()
+        {
+            CLanguage language = Install();
+            TeraSyncCore core = new TeraSyncCore { m_cLanguage = language };
+            BackupTask task = new BackupTask { TaskName = "weekly", TaskMode = (int)BackupTask.JOBUNIT.RUN_WEEK, ExecuteHour = 4, Week_interval = 2, Rsync_ZIP = true, userName = "vm\\root" };
+            task.Execute_Week_bit = (int)(BackupTask.WEEK_DAYFLAG.BIT_MON | BackupTask.WEEK_DAYFLAG.BIT_THURS);
+            task.tasklist.Add(new BackupFolderPare(Root + "/src/docs", "localhost/backup"));
+            task.tasklist.Add(new BackupFolderPare(Root + "/src/docs/sub", "localhost/other"));
+            DataList list = new DataList(language);
+            core.Set_BackupList(ref list.BackupTask_List[3], task);
+
+            Assert.True(list.Backup_List_Write(list));
+            Assert.True(Pattern.Create_PtnFiles(task.TaskName, true, task.tasklist, language));
+            Assert.True(core.Make_batFile(task));
+            Assert.True(core.Make_TaskFile(task));
+
+            BackupTask read = null;
+            Assert.True(core.TaskList_Read(ref read, "weekly"));
+            Assert.Equal("Week_Interval", read.Schedul_Mode);
+            Assert.Equal("04:00", read.Execute_Time);
+            Assert.Equal(Root + "/src/docs/sub", read.tasklist[1].m_StrMyFolderPath);
+            // the nested source is left out of the outer one, under the folder named after it
+            Assert.Equal("/docs/sub/", File.ReadAllLines(Folder + "exclude/Backup/weekly/000.ptn")[0]);
+            string bat = File.ReadAllText(Folder + "bat/weekly.bat");
+            Assert.Contains(" -rlt --delete -z \"--exclude-from=", bat);
+            Assert.Contains("\"" + Root + "/src/docs\" \"rsync://localhost/backup/\" || exit /b", bat);
+            string scheduled = File.ReadAllText(Root + "/Tasks/weekly.task");
+            Assert.Contains("Days=MON,THU", scheduled);
+            Assert.Contains("Modifier=2", scheduled);
+            Assert.True(core.TaskName_Cheker("weekly"));
+            Assert.Equal(TaskScheduler.BackupTaskStatus.Task_Wait, new TaskScheduler().GetTaskStatus("weekly", false));
+
+            core.Delete_TaskFile("weekly");
+            Assert.Equal(TaskScheduler.BackupTaskStatus.Task_Nothing, new TaskScheduler().GetTaskStatus("weekly", false));
+            Assert.False(File.Exists(Folder + "bat/weekly.bat"));
+        }
+
+        [Fact]
+        public void FailedTaskStopsUnlessForcedAndLeavesTheErrorList()
+        {
+            CLanguage language = Install();
+            TeraSyncCore core = new TeraSyncCore { m_cLanguage = language };
+            foreach (bool retry in new[] { false, true })
+            {
+                string name = retry ? "forced" : "stops";
+                BackupTask task = new BackupTask { TaskName = name, TaskMode = (int)BackupTask.JOBUNIT.RUN_DAY, userName = "vm\\root" };
+                // no daemon answers here, so rsync fails
+                task.tasklist.Add(new BackupFolderPare(Root + "/src/docs", "localhost:1/none"));
+                Assert.True(core.Make_batFile(task));
+                Assert.True(core.Make_TaskFile(task));
+                string output;
+                TaskScheduler.Schtasks("/Run /TN " + name, out output);
+                Assert.Equal(retry ? TaskScheduler.BackupTaskStatus.Task_Error_Ready : TaskScheduler.BackupTaskStatus.Task_Error_End, WaitForRun(name, retry));
+            }
+            Assert.Contains("Status=Disabled", File.ReadAllText(Root + "/Tasks/stops.task"));
+            Assert.Equal(new[] { "stops" }, File.ReadAllLines(Folder + "ErrorList.txt"));
+            Assert.True(new DataList(language).ErrorList_Delete("stops"));
+            Assert.Empty(File.ReadAllLines(Folder + "ErrorList.txt"));
+        }
+
+        [Fact]
+        public void TaskDialogChecksItsFieldsAndSetsTheScheduleBits()
+        {
+            CLanguage language = Install();
+            DlgSettingBackupMode dialog = new DlgSettingBackupMode(language);
+            Assert.Equal((int)DlgError.ERROR_NAME_NULL, SetData(dialog, "", BackupTask.JOBUNIT.RUN_DAY));
+            Assert.Equal((int)DlgError.ERROR_NAME_TASK, SetData(dialog, "daily.bak", BackupTask.JOBUNIT.RUN_DAY));
+            Assert.Equal((int)DlgError.ERROR_WEEK_SELECT, SetData(dialog, "weekly", BackupTask.JOBUNIT.RUN_WEEK));
+            Assert.Equal((int)DlgError.ERROR_MONTH_SELECT, SetData(dialog, "monthly", BackupTask.JOBUNIT.RUN_MONTH));
+
+            BackupWeeklySchedule weekly = Field<BackupWeeklySchedule>(dialog, "m_WeeklyScheduleObj");
+            weekly.Week_Sun = weekly.Week_Sat = true;
+            Assert.Equal(0, SetData(dialog, "weekly", BackupTask.JOBUNIT.RUN_WEEK));
+            Assert.Equal(0x41, Field<BackupTask>(dialog, "m_DataObj").Execute_Week_bit);
+
+            BuckupMonthlySchedule monthly = Field<BuckupMonthlySchedule>(dialog, "m_MonthlyScheduleObj");
+            monthly.Month_Exe_interval = true;
+            monthly.Week_Index = 4;
+            monthly.Week_Rows = (int)BackupTask.WEEK_IDX.WEEK_SUN;
+            bool[] months = new bool[12];
+            months[0] = months[11] = true;
+            monthly.Execute_Month = months;
+            Assert.Equal(0, SetData(dialog, "monthly", BackupTask.JOBUNIT.RUN_MONTH));
+            BackupTask data = Field<BackupTask>(dialog, "m_DataObj");
+            Assert.Equal(5, data.Week_Index);
+            Assert.Equal(1, data.Week_Rows);
+            Assert.Equal(0x801, data.Execute_Month_bit);
+
+            // a saved task loads back onto the same rows
+            DataList list = new DataList(language);
+            new TeraSyncCore().Set_BackupList(ref list.BackupTask_List[0], data);
+            Assert.True(list.Backup_List_Write(list));
+            DlgSettingBackupMode edit = new DlgSettingBackupMode(language);
+            edit.s_TaskName = "monthly";
+            edit.Load_TaskSet(true);
+            BuckupMonthlySchedule loaded = Field<BuckupMonthlySchedule>(edit, "m_MonthlyScheduleObj");
+            Assert.Equal((int)BackupTask.WEEK_IDX.WEEK_SUN, loaded.Week_Rows);
+            Assert.Equal(4, loaded.Week_Index);
+            Assert.True(loaded.Execute_Month[11]);
+        }
+
+        [Fact]
+        public void ListFilesAreTheOnesTheReplicationServiceReads()
+        {
+            CLanguage language = Install();
+            DataList list = new DataList(language);
+            List<BackupFolderPare> pairs = new List<BackupFolderPare> { new BackupFolderPare(Root + "/src/docs", "localhost/repl"), new BackupFolderPare(Root + "/src", "localhost/repl2") };
+            Assert.True(list.WindowsPath_Check(pairs));
+            Assert.True(list.DuplicateTarget_Check(pairs));
+            Assert.True(list.Replication_List_Write(pairs));
+            ReplicationData service = new ReplicationData();
+            Assert.True(new ListFile().Replication_List_Read(ref service, null));
+            Assert.Equal("localhost/repl2", service.Replication_List[1].Send_Host_Name);
+            Assert.Null(service.Replication_List[2].My_Folder_Path);
+
+            new ListFile().Replication_Status_Add("001", ListFile.ReplicationStatus.TaskError);
+            bool found = false;
+            List<int> rows = null;
+            Assert.True(list.Replication_Status_Read(ref found, ref rows, DataList.ReplicationStatus.SystemError));
+            Assert.False(found);
+            Assert.True(list.Replication_Status_Read(ref found, ref rows, DataList.ReplicationStatus.TaskError));
+            Assert.Equal(new List<int> { 1 }, rows);
+            new ListFile().Replication_Status_Add("Error", ListFile.ReplicationStatus.SystemError);
+            Assert.True(list.Replication_Status_Read(ref found, ref rows, DataList.ReplicationStatus.SystemError));
+            Assert.Equal(-1, rows[0]);
+
+            List<string> addresses = new List<string> { "192.0.2.1" };
+            Assert.True(list.IpAddress_write(addresses));
+            list.IpAddress_read(ref addresses);
+            Assert.Equal("192.0.2.1", addresses[0]);
+        }
+    }
+}
