@@ -67,8 +67,8 @@ namespace ValbetiaTranslationLibrary
                 result[i].state = ToEnum<BT_MCI_PD_STATE>(f[4]);
                 result[i].isLogicalDrive = bool.Parse(f[5]);
                 result[i].logicalDriveDiskGroup = int.Parse(f[6]);
-                result[i].productName = f[7];
-                result[i].rawSize = double.Parse(f[8]);
+                result[i].productName = String.Join(",", f, 7, f.Length - 8);   // a comma in the name adds fields
+                result[i].rawSize = double.Parse(f[f.Length - 1]);
             }
             return result;
         }

@@ -18,7 +18,7 @@ namespace WSUtil.Tests
             pd[0].state = Srv.BT_MCI_PD_STATE.PDS_REBUILD;
             pd[0].isLogicalDrive = true;
             pd[0].logicalDriveDiskGroup = 1;
-            pd[0].productName = "HD-1000";
+            pd[0].productName = "HD-1000,A";
             pd[0].rawSize = 931.5;
             pd[1].wwn = "";
             pd[1].state = Srv.BT_MCI_PD_STATE.PDS_UNCONFIGUREDGOOD;
@@ -32,7 +32,7 @@ namespace WSUtil.Tests
             Assert.Equal(3u, got[0].mediaErrorCount);
             Assert.True(got[0].isLogicalDrive);
             Assert.Equal(1, got[0].logicalDriveDiskGroup);
-            Assert.Equal("HD-1000", got[0].productName);
+            Assert.Equal("HD-1000,A", got[0].productName);
             Assert.Equal(931.5, got[0].rawSize);
             Assert.Equal(BT_MCI_PD_STATE.BT_MCI_PD_STATE_UNCONFIGURED_GOOD, got[1].state);
             Assert.Equal("", got[1].wwn);
