@@ -1273,7 +1273,9 @@ namespace ZenriTec
                     errorSectorDrives = softStatus.DoScanError(wrapper);
                 }
 
-                diskCom.DoScan((uint)maxHdd);
+                {
+                    diskCom.DoScan((uint)maxHdd);
+                }
                 bool E30AlreadyExists = false, E30 = false, E90 = false;
                 bool ErrHdIsRebuild = false;
                 bool errHdLDIsAssigned = false;
