@@ -21,10 +21,6 @@ namespace RsyncModule
             SystemError
         }
 
-        private static string Folder
-        {
-            get { return DataList.ProgramFiles_Path() + "\\ExampleVendor\\WSUtil\\Backup_Replication\\"; }
-        }
         private static readonly object Status_Lock = new object();
 
         ///<summary>
@@ -35,7 +31,7 @@ namespace RsyncModule
             try
             {
                 lock (Status_Lock)
-                    File.WriteAllText(Folder + "ReplicationStatus.txt", "");
+                    File.WriteAllText(DataList.Folder + "ReplicationStatus.txt", "");
                 return true;
             }
             catch (Exception)
@@ -54,7 +50,7 @@ namespace RsyncModule
             try
             {
                 lock (Status_Lock)
-                    File.AppendAllText(Folder + "ReplicationStatus.txt", key + "=" + status.ToString() + "\r\n");
+                    File.AppendAllText(DataList.Folder + "ReplicationStatus.txt", key + "=" + status.ToString() + "\r\n");
                 return true;
             }
             catch (Exception)
@@ -75,7 +71,7 @@ namespace RsyncModule
         {
             try
             {
-                string[] lines = File.ReadAllLines(Folder + "ReplicationList.txt", Encoding.UTF8);
+                string[] lines = File.ReadAllLines(DataList.Folder + "ReplicationList.txt", Encoding.UTF8);
                 for (int i = 0; i < lines.Length && i < 32; i++)
                 {
                     if (lines[i].Length == 0)
@@ -106,11 +102,11 @@ namespace RsyncModule
         public bool Replication_Log_check(ref uint check, ErrorString EventStr)
         {
             check = 0;
-            if (!File.Exists(Folder + "Replication.log"))
+            if (!File.Exists(DataList.Folder + "Replication.log"))
                 return true;
             try
             {
-                string[] lines = File.ReadAllLines(Folder + "Replication.log");
+                string[] lines = File.ReadAllLines(DataList.Folder + "Replication.log");
                 for (int i = lines.Length - 1; i >= 0; i--)
                 {
                     int w = lines[i].IndexOf("]/W:");

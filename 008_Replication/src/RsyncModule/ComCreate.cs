@@ -38,7 +38,7 @@ namespace RsyncModule
             if (!Directory.Exists(src))
                 return "Not_Find_File";
 
-            string ptn = DataList.ProgramFiles_Path() + "\\ExampleVendor\\WSUtil\\Backup_Replication\\exclude\\Replication\\" + row.ToString("000") + ".ptn";
+            string ptn = DataList.Folder + "exclude\\Replication\\" + row.ToString("000") + ".ptn";
             if (!File.Exists(ptn))
                 return "Not_Find_PutternFile";
 

@@ -30,5 +30,13 @@ namespace RsyncModule
         {
             return Environment.GetEnvironmentVariable("ProgramFiles(x86)");
         }
+
+        ///<summary>
+        /// Replication サービスと TeraSync のファイルのフォルダ（末尾に \ あり）
+        ///</summary>
+        internal static string Folder
+        {
+            get { return ProgramFiles_Path() + "\\ExampleVendor\\WSUtil\\Backup_Replication\\"; }
+        }
     }
 }

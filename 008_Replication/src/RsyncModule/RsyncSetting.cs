@@ -21,7 +21,7 @@ namespace RsyncModule
         ///<param name="EventStr">イベントログメッセージ格納用構造体</param>
         public static void RsyncSetting_Initialize(ErrorString EventStr)
         {
-            string ini = DataList.ProgramFiles_Path() + "\\ExampleVendor\\WSUtil\\Backup_Replication\\rsync.ini";
+            string ini = DataList.Folder + "rsync.ini";
             if (!File.Exists(ini))
                 EventUtil.Error(EventStr.Error_Source_Names, EventStr.EventID_1000[6] + "\r\n" + ini, 1006);
 

@@ -43,11 +43,6 @@ namespace RsyncModule
                 BackupTask_List[i] = new BackupTask();
         }
 
-        internal static string Folder
-        {
-            get { return ProgramFiles_Path() + "\\ExampleVendor\\WSUtil\\Backup_Replication\\"; }
-        }
-
         private void Error(string key, string text)
         {
             MessageBox.Show(cLanguage.GetLangText(key) + text, cLanguage.GetLangText("Msg_Title_Error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
