@@ -2417,6 +2417,10 @@ namespace IxmeRel
                     {
                         arg += " date";
                     }
+                    if ((_item & BT_LCD_ITEM.DISKCAPACITY) != 0)
+                    {
+                        arg += " disk_capacity";
+                    }
                     if ((_item & BT_LCD_ITEM.BUFFER0) != 0)
                     {
                         arg += " buffer0";
@@ -2491,6 +2495,9 @@ namespace IxmeRel
                         break;
                     case BT_LCD_ITEM.DATE:
                         item = "date";
+                        break;
+                    case BT_LCD_ITEM.DISKCAPACITY:
+                        item = "disk_capacity";
                         break;
                     case BT_LCD_ITEM.BUFFER0:
                         item = "buffer0";

@@ -15,7 +15,17 @@ namespace RAIDBuilder
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             Language.m_lang.Open(Language.FILE_NAME);
-            Application.Run(new Form1());
+            Form1 form;
+            try
+            {
+                form = new Form1();
+            }
+            catch (Exception)
+            {
+                // The form has already shown why it cannot open (the bay count could not be read).
+                return;
+            }
+            Application.Run(form);
         }
     }
 }

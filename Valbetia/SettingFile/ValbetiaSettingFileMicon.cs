@@ -23,9 +23,13 @@ namespace ValbetiaSettingFileLibrary
                 if (loaded == null)
                 {
                     loaded = new SettingMiconItems();
-                    if (File.Exists(FilePath))
+                    try
                     {
                         Reload();
+                    }
+                    catch (Exception)
+                    {
+                        // a missing or malformed file leaves the defaults; the callers' own Reload logs why
                     }
                 }
                 return loaded;

@@ -160,6 +160,8 @@ namespace WSUtil.Tests
             SetField(service, "miconHddStatusSleep", 10);
             new DeviceFile("raid.txt").Set("pd5.state", "PDS_FAILED");
             new DeviceFile("raid.txt").Set("ld1.state", "PLS_DEGRADED");
+            new DeviceFile("board.txt").Set("hdd1.sector", 4096);
+            File.Copy(Path.Combine(TestInstall.Bin, "../../../../../stubs/Smartctl/smartctl.exe"), Path.Combine(TestInstall.Root, "ExampleVendor/WSUtil/micon/bin/smartctl.exe"));
             Call(service, "DoCheckHddStatus");
             string queued = Queued(service);
             Assert.Contains(",E30 HDD5,", queued);
@@ -167,6 +169,7 @@ namespace WSUtil.Tests
             Assert.DoesNotContain("-E30 HDD5", queued);
             Assert.Contains("I12 Array1", queued.Split(',').Where(e => !e.StartsWith("-")));
             Assert.True(Field<HddStatus[]>(service, "hddStatus")[4].E30Occurred);
+            Assert.Equal(4096u, Field<NasInfo>(service, "nasInfo").DiskInfoCollection[0].DiskSectorSize);
         }
 
         [Fact]
