@@ -173,7 +173,7 @@ namespace IxmeRel
             string temp;
 
             // There are nine fields per physical drive, in this order. productName is free text
-            // and sits between fixed fields, so a comma inside it shifts rawSize.
+            // and sits between fixed fields; the decoder takes rawSize from the end, so a comma inside it stays in the name.
             foreach (BT_MCI_PD_INFORMATION pi in _pi)
             {
                 temp = "";

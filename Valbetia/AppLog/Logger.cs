@@ -40,7 +40,6 @@ namespace ValbetiaAppLogLibrary
                 }
                 return path;
             }
-            set { path = value; }
         }
 
         public void SetLogLevel(int logLevel)

@@ -9,7 +9,7 @@ namespace ValbetiaSettingFileLibrary
     /// </summary>
     public static class HdOffFile
     {
-        static readonly string EtcFolderPath = Environment.GetEnvironmentVariable("ProgramFiles(x86)") + @"\ExampleVendor\WSUtil\micon\etc\";
+        internal static readonly string EtcFolderPath = Environment.GetEnvironmentVariable("ProgramFiles(x86)") + @"\ExampleVendor\WSUtil\micon\etc\";
         const string Prefix = "hdoff-";
 
         public static void DeleteAll()
@@ -33,6 +33,25 @@ namespace ValbetiaSettingFileLibrary
         public static bool Exists(int bay)
         {
             return File.Exists(EtcFolderPath + Prefix + bay);
+        }
+    }
+
+    /// <summary>
+    /// The marker of a disk found broken: micon\etc\hdfail-N, N the 1-based bay, beside the hdoff-N
+    /// markers. Only its presence counts.
+    /// </summary>
+    public static class HdFailFile
+    {
+        const string Prefix = "hdfail-";
+
+        public static void Delete(int bay)
+        {
+            File.Delete(HdOffFile.EtcFolderPath + Prefix + bay);
+        }
+
+        public static bool Exists(int bay)
+        {
+            return File.Exists(HdOffFile.EtcFolderPath + Prefix + bay);
         }
     }
 }

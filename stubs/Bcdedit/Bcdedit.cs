@@ -14,10 +14,6 @@ static class Bcdedit
 
     static int Main(string[] args)
     {
-        if (args.Length == 0)
-        {
-            args = new[] { "/enum" };
-        }
         string command = args[0].ToLowerInvariant();
         try
         {

@@ -215,7 +215,7 @@ namespace Diskpart
                 Console.WriteLine("DiskPart successfully converted the selected disk to {0} format.", style.ToLower());
                 return "";
             }
-            if ((m = Regex.Match(command, "^CREATE PARTITION (EFI|MSR|PRIMARY) SIZE=(\\d+)")).Success)
+            if ((m = Regex.Match(command, "^CREATE PARTITION (EFI|MSR) SIZE=(\\d+)")).Success)
             {
                 long size = long.Parse(m.Groups[2].Value);
                 if (MB(state.Get(d + "free", "0 B")) < size) return "There is not enough usable free space on specified disk(s) to create the volume.";

@@ -12,7 +12,6 @@ static class Shutdown
         Directory.CreateDirectory(device);
         File.AppendAllText(Path.Combine(device, "shutdown.log"),
             DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " shutdown " + string.Join(" ", args) + Environment.NewLine);
-        Console.WriteLine("The machine is shutting down.");
         return 0;
     }
 }

@@ -1,10 +1,12 @@
 // Stand-in for WMI: where each class's instances come from (see Management.cs).
 // Disks are the bays of the device stand-in (device/board.txt: hddN.present, hddN.power, hddN.model,
 // hddN.capacity; this stand-in also reads hddN.serial, hddN.signature and hddN.letters, e.g.
-// "C:,D:"), as many as the feature settings give the board (<PLATFORM_TYPE><boardId>MaxHdd).
+// "C:,D:"), as many as the feature settings give the board (<PLATFORM_TYPE><boardId>MaxHdd). The device
+// stand-in's DeviceFile reads these KEY=value files, the feature settings and /etc/os-release by their full path.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Devices;
 
 namespace System.Management
 {
@@ -24,7 +26,7 @@ namespace System.Management
         private static List<Dictionary<string, object>> OperatingSystem()
         {
             Dictionary<string, object> os = new Dictionary<string, object>();
-            os["Caption"] = Values("/etc/os-release")["PRETTY_NAME"].Trim('"');
+            os["Caption"] = new DeviceFile("/etc/os-release").Get("PRETTY_NAME", "").Trim('"');
             os["Version"] = File.ReadAllText("/proc/sys/kernel/osrelease").Trim();
             os["SystemDrive"] = "C:";
             return new List<Dictionary<string, object>> { os };
@@ -35,23 +37,23 @@ namespace System.Management
         private static List<Dictionary<string, object>> DiskDrive()
         {
             List<Dictionary<string, object>> disks = new List<Dictionary<string, object>>();
-            Dictionary<string, string> board = Values(Root("device", "board.txt"));
+            DeviceFile board = new DeviceFile("board.txt");
             for (int bay = 1; bay <= MaxHdd(board); bay++)
             {
                 string hdd = "hdd" + bay + ".";
-                if (Get(board, hdd + "present", "1") != "1" || Get(board, hdd + "power", "1") != "1")
+                if (board.Get(hdd + "present", "1") != "1" || board.Get(hdd + "power", "1") != "1")
                 {
                     continue;
                 }
                 Dictionary<string, object> disk = new Dictionary<string, object>();
                 disk["Index"] = (uint)(bay - 1);
                 disk["SCSIBus"] = (uint)(bay - 1);
-                disk["Model"] = Get(board, hdd + "model", "HD-2000");
-                disk["Size"] = ulong.Parse(Get(board, hdd + "capacity", "2000398934016"));
-                disk["BytesPerSector"] = uint.Parse(Get(board, hdd + "sector", "512"));
-                disk["SerialNumber"] = Get(board, hdd + "serial", "SN" + bay.ToString("D6"));
-                disk["Signature"] = uint.Parse(Get(board, hdd + "signature", (0x5EED0000 + bay).ToString()));
-                disk["Letters"] = Get(board, hdd + "letters", "");
+                disk["Model"] = board.Get(hdd + "model", "HD-2000");
+                disk["Size"] = ulong.Parse(board.Get(hdd + "capacity", "2000398934016"));
+                disk["BytesPerSector"] = uint.Parse(board.Get(hdd + "sector", "512"));
+                disk["SerialNumber"] = board.Get(hdd + "serial", "SN" + bay.ToString("D6"));
+                disk["Signature"] = uint.Parse(board.Get(hdd + "signature", (0x5EED0000 + bay).ToString()));
+                disk["Letters"] = board.Get(hdd + "letters", "");
                 disks.Add(disk);
             }
             return disks;
@@ -75,39 +77,15 @@ namespace System.Management
             return links;
         }
 
-        private static int MaxHdd(Dictionary<string, string> board)
+        private static int MaxHdd(DeviceFile board)
         {
-            Dictionary<string, string> feature = Values(Root("micon", "etc", "feature.txt"));
-            return int.Parse(Get(feature, Get(feature, "PLATFORM_TYPE", "Kiri") + Get(board, "boardId", "2") + "MaxHdd", "12"));
+            DeviceFile feature = new DeviceFile(Root("micon", "etc", "feature.txt"));
+            return int.Parse(feature.Get(feature.Get("PLATFORM_TYPE", "Kiri") + board.Get("boardId", "2") + "MaxHdd", "12"));
         }
 
         private static string Root(params string[] names)
         {
             return Path.Combine(Environment.GetEnvironmentVariable("ProgramFiles(x86)") ?? "", Path.Combine("ExampleVendor", "WSUtil", Path.Combine(names)));
-        }
-
-        private static string Get(Dictionary<string, string> values, string key, string defaultValue)
-        {
-            string value;
-            return values.TryGetValue(key, out value) ? value : defaultValue;
-        }
-
-        /// <summary>KEY=value lines of a file; none when it is missing.</summary>
-        private static Dictionary<string, string> Values(string path)
-        {
-            Dictionary<string, string> values = new Dictionary<string, string>();
-            if (File.Exists(path))
-            {
-                foreach (string line in File.ReadAllLines(path))
-                {
-                    int i = line.IndexOf('=');
-                    if (i > 0)
-                    {
-                        values[line.Substring(0, i).Trim()] = line.Substring(i + 1).Trim();
-                    }
-                }
-            }
-            return values;
         }
     }
 }

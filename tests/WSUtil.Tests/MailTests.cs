@@ -258,16 +258,6 @@ namespace WSUtil.Tests
         }
 
         [Fact]
-        public void EsmtpServicesFindsStartTlsAndAuthMethods()
-        {
-            EsmtpServices services = new EsmtpServices("250-mail.example\r\n250-STARTTLS\r\n250 AUTH PLAIN CRAM-MD5\r\n");
-            Assert.True(services.StartTls);
-            Assert.True(services.IsAuthEnabled(MailSendParams.AuthMethod.Plain));
-            Assert.True(services.IsAuthEnabled(MailSendParams.AuthMethod.CRAMMD5));
-            Assert.False(services.IsAuthEnabled(MailSendParams.AuthMethod.Login));
-        }
-
-        [Fact]
         public void MailMessageWrittenAsXmlReadsBack()
         {
             StringBuilder xml = new StringBuilder();

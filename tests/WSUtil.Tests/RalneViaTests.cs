@@ -13,6 +13,7 @@ using Xunit;
 
 namespace WSUtil.Tests
 {
+    [Collection("Install")]
     public class RalneViaTests
     {
         private static string WriteActionList()

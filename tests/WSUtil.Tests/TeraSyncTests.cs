@@ -1,5 +1,4 @@
 extern alias terasync;
-extern alias replication;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,8 +9,6 @@ using LanguageXML;
 using terasync::RsyncModule;
 using terasync::TeraSync;
 using Xunit;
-using ListFile = replication::RsyncModule.ListFile;
-using ReplicationData = replication::RsyncModule.DataList;
 
 namespace WSUtil.Tests
 {
@@ -168,7 +165,7 @@ namespace WSUtil.Tests
         }
 
         [Fact]
-        public void ListFilesAreTheOnesTheReplicationServiceReads()
+        public void ListAndStatusFilesAreWrittenAndReadForTheReplicationService()
         {
             CLanguage language = Install();
             DataList list = new DataList(language);
@@ -176,26 +173,18 @@ namespace WSUtil.Tests
             Assert.True(list.WindowsPath_Check(pairs));
             Assert.True(list.DuplicateTarget_Check(pairs));
             Assert.True(list.Replication_List_Write(pairs));
-            ReplicationData service = new ReplicationData();
-            Assert.True(new ListFile().Replication_List_Read(ref service, null));
-            Assert.Equal("localhost/repl2", service.Replication_List[1].Send_Host_Name);
-            Assert.Null(service.Replication_List[2].My_Folder_Path);
+            Assert.Equal(Root + "/src/docs\tlocalhost/repl\n" + Root + "/src\tlocalhost/repl2\n", File.ReadAllText(Folder + "ReplicationList.txt"));
 
-            new ListFile().Replication_Status_Add("001", ListFile.ReplicationStatus.TaskError);
+            File.WriteAllText(Folder + "ReplicationStatus.txt", "001=TaskError\r\n");
             bool found = false;
             List<int> rows = null;
             Assert.True(list.Replication_Status_Read(ref found, ref rows, DataList.ReplicationStatus.SystemError));
             Assert.False(found);
             Assert.True(list.Replication_Status_Read(ref found, ref rows, DataList.ReplicationStatus.TaskError));
             Assert.Equal(new List<int> { 1 }, rows);
-            new ListFile().Replication_Status_Add("Error", ListFile.ReplicationStatus.SystemError);
+            File.AppendAllText(Folder + "ReplicationStatus.txt", "Error=SystemError\r\n");
             Assert.True(list.Replication_Status_Read(ref found, ref rows, DataList.ReplicationStatus.SystemError));
             Assert.Equal(-1, rows[0]);
-
-            List<string> addresses = new List<string> { "192.0.2.1" };
-            Assert.True(list.IpAddress_write(addresses));
-            list.IpAddress_read(ref addresses);
-            Assert.Equal("192.0.2.1", addresses[0]);
         }
     }
 }

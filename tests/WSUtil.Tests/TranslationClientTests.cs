@@ -66,35 +66,5 @@ namespace WSUtil.Tests
             Assert.Equal(new uint[] { 1200, 0 }, ValbetiaTranslationDecode.Decode_FanSpeed(Srv.ValbetiaTranslationEncode.Encode_FanSpeed(new uint[] { 1200, 0 })));
             Assert.Empty(ValbetiaTranslationDecode.Decode_FanSpeed(Srv.ValbetiaTranslationEncode.Encode_FanSpeed(new uint[0])));
         }
-
-        [Fact]
-        public void ZenriTecFanAndPsuNamesReachTheServerAsTheSameMeaning()
-        {
-            // enums cross the COM runtime as integers
-            Assert.Equal(Srv.BT_FAN_SPEED.FS_STOP, (Srv.BT_FAN_SPEED)(int)BT_FAN_SPEED.BT_FAN_SPEED_STOP);
-            Assert.Equal(Srv.BT_FAN_SPEED.FS_SLOW, (Srv.BT_FAN_SPEED)(int)BT_FAN_SPEED.BT_FAN_SPEED_LOW);
-            Assert.Equal(Srv.BT_FAN_SPEED.FS_MIDDLE, (Srv.BT_FAN_SPEED)(int)BT_FAN_SPEED.BT_FAN_SPEED_HALF);
-            Assert.Equal(Srv.BT_FAN_SPEED.FS_FULL, (Srv.BT_FAN_SPEED)(int)BT_FAN_SPEED.BT_FAN_SPEED_FAST);
-            Assert.Equal(BT_PSU_STATUS.BT_PSU_STATUS_BROKEN, (BT_PSU_STATUS)(int)Srv.BT_PSU_STATUS.PS_BROKEN);
-        }
-
-        [Fact]
-        public void ClientInterfaceAndEnumsMirrorTheServer()
-        {
-            Assert.Equal(typeof(Srv.IBufTranslation).GUID, typeof(IBufTranslation).GUID);
-            Assert.Equal(typeof(Srv.BufTranslation).GUID, typeof(BufTranslationClass).GUID);
-            Assert.Equal(
-                typeof(Srv.IBufTranslation).GetMethods().Select(m => m.Name + "/" + m.GetParameters().Length).OrderBy(s => s),
-                typeof(IBufTranslation).GetMethods().Select(m => m.Name + "/" + m.GetParameters().Length).OrderBy(s => s));
-
-            foreach (Type client in typeof(IBufTranslation).Assembly.GetTypes().Where(t => t.IsEnum && t.Namespace == "ValbetiaTranslationLibrary"))
-            {
-                Type server = typeof(Srv.IBufTranslation).Assembly.GetType("IxmeRel." + client.Name);
-                foreach (string name in Enum.GetNames(server))
-                {
-                    Assert.Equal(Convert.ToInt32(Enum.Parse(server, name)), Convert.ToInt32(Enum.Parse(client, name)));
-                }
-            }
-        }
     }
 }

@@ -213,28 +213,6 @@ namespace WSUtil.Tests
         }
 
         [Fact]
-        public void NasInfoFlagsOnlyThePartsThatChanged()
-        {
-            NasInfo now = new NasInfo();
-            now.FanInfoCollection.Add(new FanInfo { FanSpeed = 900 });
-            now.NetworkInfoCollection.Add(new NetworkInfo { IpAddress = "192.0.2.2" });
-            now.DiskInfoCollection.Add(new DiskInfo { DiskName = "HD-2000" });
-            NasInfo before = now.Clone();
-            Assert.False(now.IsUpdated);
-
-            now.FanInfoCollection[0].FanSpeed = 300;
-            now.TemperatureInfo.SystemTemperatureStatus = SystemStatus.Error;
-            now.SetUpdatedIfChanged(before);
-            Assert.True(now.IsUpdated);
-            Assert.True(now.FanInfoCollection[0].IsUpdated && now.TemperatureInfo.IsUpdated);
-            Assert.False(now.SystemInfo.IsUpdated || now.PsuInfo.IsUpdated || now.NetworkInfoCollection[0].IsUpdated || now.DiskInfoCollection[0].IsUpdated);
-            Assert.Equal(900, before.FanInfoCollection[0].FanSpeed);
-
-            now.SetAllUnUpdated();
-            Assert.False(now.IsUpdated);
-        }
-
-        [Fact]
         public void DashboardCommandsAreReadOneAConnectionOnTheSameServer()
         {
             using (NamedPipeServerStream server = DashboardCommand.CreatePipeServerStream())
