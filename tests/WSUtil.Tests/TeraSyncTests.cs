@@ -67,17 +67,23 @@ namespace WSUtil.Tests
         {
             CLanguage language = Install();
             TeraSyncCore core = new TeraSyncCore { m_cLanguage = language };
-            BackupTask task = new BackupTask { TaskName = "weekly", TaskMode = (int)BackupTask.JOBUNIT.RUN_WEEK, ExecuteHour = 4, Week_interval = 2, Rsync_ZIP = true, userName = "vm\\root" };
-            task.Execute_Week_bit = (int)(BackupTask.WEEK_DAYFLAG.BIT_MON | BackupTask.WEEK_DAYFLAG.BIT_THURS);
-            task.tasklist.Add(new BackupFolderPare(Root + "/src/docs", "localhost/backup"));
-            task.tasklist.Add(new BackupFolderPare(Root + "/src/docs/sub", "localhost/other"));
-            DataList list = new DataList(language);
-            core.Set_BackupList(ref list.BackupTask_List[3], task);
-
-            Assert.True(list.Backup_List_Write(list));
-            Assert.True(Pattern.Create_PtnFiles(task.TaskName, true, task.tasklist, language));
-            Assert.True(core.Make_batFile(task));
-            Assert.True(core.Make_TaskFile(task));
+            File.WriteAllText(Folder + "BackupShare.txt", "localhost/backup\nlocalhost/other\n");
+            DlgMainSetting.Password_String = "secret";
+            using (DlgSettingBackupMode dialog = new DlgSettingBackupMode(language))
+            {
+                dialog.s_TaskName = "weekly";
+                Field<ComboBox>(dialog, "m_CboRunningUnitList").SelectedIndex = (int)BackupTask.JOBUNIT.RUN_WEEK;
+                Field<NumericUpDown>(dialog, "m_NumStartHour").Value = 4;
+                Field<CheckBox>(dialog, "m_ChkCompressionTransfer").Checked = true;
+                BackupWeeklySchedule weekly = Field<BackupWeeklySchedule>(dialog, "m_WeeklyScheduleObj");
+                weekly.Week_Mon = weekly.Week_Thurs = true;
+                weekly.Week_interval = 2;
+                DataGridView grid = Field<DataGridView>(dialog, "m_GridTargetFolderList");
+                grid.Rows.Add(Root + "/src/docs", "localhost/backup");
+                grid.Rows.Add(Root + "/src/docs/sub", "localhost/other");
+                typeof(DlgSettingBackupMode).GetMethod("m_BtnOk_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, new object[] { null, EventArgs.Empty });
+                Assert.True(dialog.Task_Save_Flag);
+            }
 
             BackupTask read = null;
             Assert.True(core.TaskList_Read(ref read, "weekly"));
@@ -85,7 +91,8 @@ namespace WSUtil.Tests
             Assert.Equal("04:00", read.Execute_Time);
             Assert.Equal(Root + "/src/docs/sub", read.tasklist[1].m_StrMyFolderPath);
             // the nested source is left out of the outer one, under the folder named after it
-            Assert.Equal("/docs/sub/", File.ReadAllLines(Folder + "exclude/Backup/weekly/000.ptn")[0]);
+            // after the common patterns made on the first save
+            Assert.Equal(new[] { "System Volume Information/", "$RECYCLE.BIN/", "Thumbs.db", "/docs/sub/" }, File.ReadAllLines(Folder + "exclude/Backup/weekly/000.ptn"));
             string bat = File.ReadAllText(Folder + "bat/weekly.bat");
             Assert.Contains(" -rlt --delete -z \"--exclude-from=", bat);
             Assert.Contains("\"" + Root + "/src/docs\" \"rsync://localhost/backup/\" || exit /b", bat);

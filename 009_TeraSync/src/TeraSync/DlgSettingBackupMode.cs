@@ -739,6 +739,12 @@ namespace TeraSync
                     root_del = true;
                 }
 
+                //除外制御ファイル作成
+                if (!list_obj.Exclude_MakeFile())
+                {
+                    return;
+                }
+
                 if (!Pattern.Create_PtnFiles(m_DataObj.TaskName, root_del, m_DataObj.tasklist, cLanguage))
                 {
                     return;
