@@ -995,12 +995,14 @@ namespace TeraSync
 			List<HostIpAddressPare> SearchResultList = new List<HostIpAddressPare>();
 			ls_sonar_share_wait(ref SearchResultList, true);
 
-			DlgSettingBackupMode dlgobj = new DlgSettingBackupMode(cLanguage);
-			dlgobj.Task_Change_Flag = false;
-			dlgobj.ShowDialog();
-			if (dlgobj.Task_Save_Flag)
+			using (DlgSettingBackupMode dlgobj = new DlgSettingBackupMode(cLanguage))
 			{
-				m_BackupListReflesh();
+				dlgobj.Task_Change_Flag = false;
+				dlgobj.ShowDialog();
+				if (dlgobj.Task_Save_Flag)
+				{
+					m_BackupListReflesh();
+				}
 			}
 		}
 
@@ -1035,18 +1037,20 @@ namespace TeraSync
 				}
 			}
 
-			DlgSettingBackupMode dlgobj = new DlgSettingBackupMode(cLanguage);
-			dlgobj.Task_Change_Flag = true;
-			dlgobj.s_TaskName = selectedItem.Text;
-			dlgobj.Load_TaskSet(false);
-			dlgobj.ShowDialog();
-			if (dlgobj.Task_Save_Flag)
+			using (DlgSettingBackupMode dlgobj = new DlgSettingBackupMode(cLanguage))
 			{
-				if (errorTask)
+				dlgobj.Task_Change_Flag = true;
+				dlgobj.s_TaskName = selectedItem.Text;
+				dlgobj.Load_TaskSet(false);
+				dlgobj.ShowDialog();
+				if (dlgobj.Task_Save_Flag)
 				{
-					RsyncModule.ErrorNotify.BackupError(true, index);
+					if (errorTask)
+					{
+						RsyncModule.ErrorNotify.BackupError(true, index);
+					}
+					m_BackupListReflesh();
 				}
-				m_BackupListReflesh();
 			}
 		}
 
@@ -1087,10 +1091,12 @@ namespace TeraSync
 					// list is not refreshed.
 					return;
 				}
-				DlgSettingBackupMode dlgobj = new DlgSettingBackupMode(cLanguage);
-				dlgobj.s_TaskName = lv.Text;
-				dlgobj.Load_TaskSet(true);
-				dlgobj.delete_task();
+				using (DlgSettingBackupMode dlgobj = new DlgSettingBackupMode(cLanguage))
+				{
+					dlgobj.s_TaskName = lv.Text;
+					dlgobj.Load_TaskSet(true);
+					dlgobj.delete_task();
+				}
 			}
 			m_BackupListReflesh();
 		}
