@@ -182,6 +182,7 @@ namespace BUG.NorvaTor.Buffalo.Nas.BMailLib
 
             // サーバから返信された文字列から大域変数にステータスコードを代入する
             Match matchReply = Regex.Match(receivedMessage, @"^(?<reply>\d{3}).+");
+            m_ReplyCode = 0;
             if (matchReply.Length > 0)
                 m_ReplyCode = int.Parse(matchReply.Groups["reply"].ToString());
 
