@@ -1078,8 +1078,8 @@ namespace ZenriTec
         }
 
         /// <summary>
-        /// This runs unobserved on the thread pool with no EndInvoke. Every exception is swallowed
-        /// here, so none can escape.
+        /// This runs unobserved on the thread pool with no EndInvoke. Every exception is logged and
+        /// caught here, so none can escape.
         /// </summary>
         private void MakeUnconfiguredGood(BT_HDD_LOCATION loc)
         {
@@ -1095,8 +1095,9 @@ namespace ZenriTec
                     wrapper.changePdUnconfiguredGood(loc);
                 }
             }
-            catch
+            catch (Exception e)
             {
+                Logger.ExceptionError(e);
             }
         }
 

@@ -5,6 +5,7 @@ using System.Text;
 using System.Xml.Serialization;
 using LorreRio;
 using System.Diagnostics;
+using System.Threading.Tasks;
 using System.Security.AccessControl;
 using System.Security.Principal;
 using System.Management;
@@ -89,7 +90,7 @@ namespace ZenriTec
         private static readonly string execFile = Environment.GetEnvironmentVariable("ProgramFiles(x86)") + @"\ExampleVendor\WSUtil\micon\bin\smartctl.exe";
 
         /// <summary>
-        /// Milliseconds to wait for smartctl to exit after its output has been read.
+        /// Milliseconds to wait for smartctl to write its output and exit.
         /// </summary>
         private const int TIMEOUT_EXEC = 1000;
         private const int TIMEOUT_EXEC_CHECK_CYCLE = 50;
@@ -523,16 +524,21 @@ namespace ZenriTec
                 p.StartInfo.RedirectStandardOutput = true;
                 p.StartInfo.Arguments = _arg;
                 p.Start();
-                // Output is read to the end before waiting, so the child cannot block on a full
-                // pipe; success also requires it to exit within TIMEOUT_EXEC.
-                _result = p.StandardOutput.ReadToEnd();
+                // Output is read while waiting, so the child cannot block on a full pipe;
+                // success requires it to exit within TIMEOUT_EXEC, else it is killed.
+                Task<string> output = p.StandardOutput.ReadToEndAsync();
 
                 // 1秒待って、standard_outputを受け取れない場合は終了処理を行う
                 p.WaitForExit(TIMEOUT_EXEC);
                 if (p.HasExited == true)
                 {
+                    _result = output.Result;
                     _exitcode = p.ExitCode;
                     success = true;
+                }
+                else
+                {
+                    p.Kill();
                 }
                 // Carriage returns become newlines so callers can split on '\n'; empty entries
                 // from "\r\n" are removed by their splits.

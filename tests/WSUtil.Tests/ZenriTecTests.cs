@@ -173,6 +173,18 @@ namespace WSUtil.Tests
         }
 
         [Fact]
+        public void SmartctlThatStallsIsKilledAfterItsTimeout()
+        {
+            Start("Kiri");
+            string smartctl = Path.Combine(TestInstall.Root, "ExampleVendor/WSUtil/micon/bin/smartctl.exe");
+            File.Copy(Path.Combine(TestInstall.Bin, "../../../../../stubs/Smartctl/smartctl.exe"), smartctl);
+            File.WriteAllText(smartctl, "#!/bin/sh\nexec sleep 20\n");
+            Stopwatch watch = Stopwatch.StartNew();
+            new SmartToolManager().DoScan(1);
+            Assert.InRange(watch.ElapsedMilliseconds, 0, 10000);
+        }
+
+        [Fact]
         public void SoftwareRaidStatesAndErrorDisksAreReadFromDiskpart()
         {
             Start("Sugi");
