@@ -1691,6 +1691,7 @@ namespace IxmeRel
                 {
                     p.Start();
                 }
+                p.Close();
                 result = true;
             }else if(platformType != BT_NAS_PLATFORM.KIRI)
             {
@@ -1719,6 +1720,7 @@ namespace IxmeRel
                 p.StartInfo.RedirectStandardOutput = true;
 
                 int i;
+                _exitcode = -1;      // kept when miconapl does not exit within TIMEOUT_MICONAPL
                 lock (syncMiconapl)
                 {
                     p.Start();
@@ -1737,9 +1739,13 @@ namespace IxmeRel
                         }
                     }
 
-                    _standardoutput = p.StandardOutput.ReadToEnd();
-                    _standardoutput = _standardoutput.Replace("\r", "\n");
-                    _standardoutput = _standardoutput.Trim();
+                    if (result)
+                    {
+                        _standardoutput = p.StandardOutput.ReadToEnd();
+                        _standardoutput = _standardoutput.Replace("\r", "\n");
+                        _standardoutput = _standardoutput.Trim();
+                    }
+                    p.Close();
                 }
             }
             else if (platformType != BT_NAS_PLATFORM.KIRI)
@@ -2040,10 +2046,11 @@ namespace IxmeRel
                         retParam = kiriDriver.setSYSAlarmLED(flag);
                         if (retParam == 1)
                         {
-                            result = true;
+                            // result keeps the power LED's
                         }
                         else
                         {
+                            result = false;
                             string msg = "setSYSAlarmLED failed. (" + retParam.ToString() + ")";
                             BufAppLogLibrary.Logger.Error(msg);
                         }
@@ -2057,10 +2064,11 @@ namespace IxmeRel
                         retParam = kiriDriver.setSYSAlarmLED(flag);
                         if (retParam == 1)
                         {
-                            result = true;
+                            // result keeps the power LED's
                         }
                         else
                         {
+                            result = false;
                             string msg = "setSYSAlarmLED failed. (" + retParam.ToString() + ")";
                             BufAppLogLibrary.Logger.Error(msg);
                         }
@@ -2137,10 +2145,11 @@ namespace IxmeRel
                         retParam = kiriDriver.setSYSAlarmLED(flag);
                         if (retParam == 1)
                         {
-                            result = true;
+                            // result keeps the power LED's
                         }
                         else
                         {
+                            result = false;
                             string msg = "setSYSAlarmLED failed. (" + retParam.ToString() + ")";
                             BufAppLogLibrary.Logger.Error(msg);
                         }
@@ -2154,10 +2163,11 @@ namespace IxmeRel
                         retParam = kiriDriver.setSYSAlarmLED(flag);
                         if (retParam == 1)
                         {
-                            result = true;
+                            // result keeps the power LED's
                         }
                         else
                         {
+                            result = false;
                             string msg = "setSYSAlarmLED failed. (" + retParam.ToString() + ")";
                             BufAppLogLibrary.Logger.Error(msg);
                         }
@@ -2233,6 +2243,7 @@ namespace IxmeRel
             }
             else if (platformType == BT_NAS_PLATFORM.KIRI)
             {
+                bool failed = false;
                 for (int i = 1; i <= maxnum; i++)
                 {
                     int shift = i - 1;
@@ -2243,7 +2254,9 @@ namespace IxmeRel
                     {
                         hddLedBuffer.setError(i - 1, val);
                     }
+                    failed = failed || !result;
                 }
+                result = result && !failed;
             }
             else
             {
