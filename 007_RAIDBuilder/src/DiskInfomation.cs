@@ -73,12 +73,12 @@ namespace RAIDBuilder
     class DiskInfomation
     {
         /// <summary>
-        /// Returns the HardDrive of every drive, in rising bus order. With powerOnOnly the bays
-        /// marked as switched off (micon\etc\hdoff-N) are left out.
+        /// Returns the HardDrive of every drive, in rising bus order, drives on one bus by disk
+        /// number. With powerOnOnly the bays marked as switched off (micon\etc\hdoff-N) are left out.
         /// </summary>
         public ArrayList GetDiskinfomation(bool powerOnOnly)
         {
-            SortedList<int, HardDrive> drives = new SortedList<int, HardDrive>();
+            SortedList<Tuple<int, int>, HardDrive> drives = new SortedList<Tuple<int, int>, HardDrive>();
             Dictionary<int, HardDrive> byIndex = new Dictionary<int, HardDrive>();
 
             foreach (ManagementObject disk in new ManagementClass("Win32_DiskDrive").GetInstances())
@@ -90,7 +90,7 @@ namespace RAIDBuilder
                 }
                 HardDrive hdd = new HardDrive(bus, Convert.ToInt32(disk["Index"]), (string)disk["Model"],
                     Convert.ToUInt64(disk["Size"]), Convert.ToUInt64(disk["BytesPerSector"]));
-                drives[bus] = hdd;
+                drives[Tuple.Create(bus, hdd.GetIndex())] = hdd;
                 byIndex[hdd.GetIndex()] = hdd;
             }
 

@@ -472,9 +472,9 @@ namespace RAIDBuilder
             System.Collections.Generic.Dictionary<int, int> hddById = new Dictionary<int, int>();
             foreach (HardDrive h in hdd)
             {
-                // Dictionary.Add throws ArgumentException when two drives report the same SCSI bus
-                // number, so a duplicate bus stops the listing here.
-                hddById.Add(h.GetSCSIBus(), 0);
+                // Two drives may report the same SCSI bus number (see below); the second one
+                // takes the same entry.
+                hddById[h.GetSCSIBus()] = 0;
             }
 
             // Fill the rows of the mounted drives
