@@ -172,6 +172,30 @@ namespace WSUtil.Tests
         }
 
         [Fact]
+        public void RunWhoseReadersAreAbortedParsesNoEarlierText()
+        {
+            Install("");
+            Directory.SetCurrentDirectory(Folder);
+            ErrorString text = new ErrorString();
+            Assert.True(text.XML_Reader(Folder + "err/Replication.xml"));
+            DataList data = new DataList();
+            data.Replication_List[0].My_Folder_Path = Root + "/src";
+            data.Replication_List[0].Send_Host_Name = "localhost/repl";
+            // "ok" exits at once, but a child keeps both pipes open past the readers' 200 ms
+            File.WriteAllText(Root + "/rsync", "#!/bin/sh\nif [ \"$1\" = ok ]; then sleep 1 & exit 0; fi\necho '@ERROR: chdir failed' >&2\nexit 5\n");
+            Process.Start("chmod", "+x " + Root + "/rsync").WaitForExit();
+            string path = RsyncSetting.Rsync_Path;
+            RsyncSetting.Rsync_Path = Root + "/rsync";
+            Rsync rsync = new Rsync { Rsycn_flag = true };
+
+            Assert.True(rsync.Rsync_Execute("ok", 0, 0, text, data));
+            Assert.False(rsync.Rsync_Execute("fail", 0, 0, text, data));
+            Assert.True(rsync.Rsync_Execute("ok", 0, 0, text, data));
+            RsyncSetting.Rsync_Path = path;
+            Assert.Equal(1, Events().Count(e => e.InstanceId == 1020));
+        }
+
+        [Fact]
         public void CommandNeedsThePatternFileAndAKnownHost()
         {
             Install("");

@@ -55,6 +55,10 @@ namespace Replication
             // log methods read EventStr and Rsync_Data from the fields.
             EventStr = EventStr_O;
             Rsync_Data = Rsync_Data_O;
+            // Each run starts with empty captures, so a reader that is aborted or fails below leaves
+            // them empty rather than holding an earlier run's text (or null).
+            this.output_log = "";
+            this.error_log = "";
 
             //	 ログファイル作成(開始情報)
             Start_Log_Creat(retry, NowTask);
@@ -138,6 +142,11 @@ namespace Replication
                 // 標準出力の読み込みスレッドが終了するまで待機
                 if (!streammonitor1.Join(200))
                     streammonitor1.Abort();
+
+                // Releases the redirected pipes and the process handle of this run.
+                this.error.Close();
+                this.output.Close();
+                p.Close();
             }
             catch
             {
