@@ -96,6 +96,7 @@ namespace RalneVia {
 				// Delay is counted in main-loop ticks, not seconds: 30 with a 10 s interval waits
 				// about 300 s.
 				shutdownDelay = new TimeInterval(ValbetiaSettingFileMicon.items.interval.shutdownDelay);
+				intervals = new ControllerIntervals();
 				ValbetiaSettingFileActionList.Reload();
 				LcdFreeMessageFile.Reload();
 			}catch(Exception ex){
@@ -416,7 +417,11 @@ namespace RalneVia {
 		/// </summary>
 		protected override void OnStop(){
 			doMonitoring = false;
-			StopMonitoringFile();
+			try{
+				StopMonitoringFile();
+			}catch(Exception ex){
+				Logger.ExceptionError(ex);
+			}
 			StopMonitoringNetwork();
 			UnsetCoolingFailureEventHandler();
 			Micon.Terminate();
@@ -424,8 +429,8 @@ namespace RalneVia {
 		}
 
 		/// <summary>
-		/// Assumes StartMonitoringFiles created all three watchers; a null watcher makes this throw
-		/// and stops the rest of OnStop.
+		/// Assumes StartMonitoringFiles created all three watchers; a null watcher makes this throw,
+		/// which OnStop logs before it goes on.
 		/// </summary>
 		private void StopMonitoringFile(){
 			settingFileWatcher.EnableRaisingEvents = false;

@@ -109,6 +109,15 @@ namespace WSUtil.Tests
         }
 
         [Fact]
+        public void StopBeforeTheWatchersExistStillRemovesTheCoolingHandler()
+        {
+            FieldInfo handlers = typeof(ErrorActionList).GetField("CoolingFailureOccured", BindingFlags.NonPublic | BindingFlags.Static);
+            ErrorActionList.CoolingFailureOccured += Service.CoolingFanFailureOccured;
+            typeof(Service).GetMethod("OnStop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new Service(), null);
+            Assert.Null(handlers.GetValue(null));
+        }
+
+        [Fact]
         public void NotificationWithAMalformedDateThrowsFormatException()
         {
             Assert.Throws<FormatException>(() => new dcom::RalneVia().NotificationError(0, 30, 1, 1, false, "2024-01-31"));
