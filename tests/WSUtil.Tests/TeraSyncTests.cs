@@ -2,6 +2,7 @@ extern alias terasync;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -49,6 +50,47 @@ namespace WSUtil.Tests
             object[] args = { 0 };
             typeof(DlgSettingBackupMode).GetMethod("Set_Data", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, args);
             return (int)args[0];
+        }
+
+        /// <summary>Runs the action, closing each message box that it shows (Cancel, where the box has it); returns how many it showed.</summary>
+        private static int Boxes(Action action)
+        {
+            int shown = 0;
+            using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 })
+            {
+                timer.Tick += delegate
+                {
+                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                    {
+                        shown++;
+                        box.Close();
+                    }
+                };
+                timer.Start();
+                action();
+            }
+            return shown;
+        }
+
+        /// <summary>Registers a daily task through the dialog, a new one or, with an old name, that one edited; returns the message boxes shown.</summary>
+        private static int Register(CLanguage language, string name, string oldName)
+        {
+            using (DlgSettingBackupMode dialog = new DlgSettingBackupMode(language))
+            {
+                dialog.Task_Change_Flag = oldName != null;
+                if (oldName != null)
+                {
+                    dialog.s_TaskName = oldName;
+                    dialog.Load_TaskSet(false);
+                }
+                else
+                {
+                    Field<DataGridView>(dialog, "m_GridTargetFolderList").Rows.Add(Root + "/src/docs", "localhost/backup");
+                }
+                dialog.s_TaskName = name;
+                Field<ComboBox>(dialog, "m_CboRunningUnitList").SelectedIndex = (int)BackupTask.JOBUNIT.RUN_DAY;
+                return Boxes(() => typeof(DlgSettingBackupMode).GetMethod("m_BtnOk_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, new object[] { null, EventArgs.Empty }));
+            }
         }
 
         private static TaskScheduler.BackupTaskStatus WaitForRun(string name, bool errorRetry)
@@ -105,6 +147,67 @@ namespace WSUtil.Tests
             core.Delete_TaskFile("weekly");
             Assert.Equal(TaskScheduler.BackupTaskStatus.Task_Nothing, new TaskScheduler().GetTaskStatus("weekly", false));
             Assert.False(File.Exists(Folder + "bat/weekly.bat"));
+        }
+
+        [Fact]
+        public void TaskNameTakenInAnySlotIsRefusedAndALaterDialogStillAsksBeforeClosing()
+        {
+            CLanguage language = Install();
+            File.WriteAllText(Folder + "LsList.txt", "localhost\t127.0.0.1\n");
+            File.WriteAllText(Folder + "BackupShare.txt", "localhost/backup\t127.0.0.1\n");
+            DlgMainSetting.Password_String = "secret";
+            Assert.Equal(0, Register(language, "first", null));
+            Assert.Equal(0, Register(language, "second", null));
+            using (DlgSettingBackupMode dialog = new DlgSettingBackupMode(language))
+            {
+                dialog.s_TaskName = "first";
+                dialog.Load_TaskSet(true);
+                dialog.delete_task();
+            }
+            // the name of the later slot, with the first slot free again
+            Assert.Equal(1, Register(language, "second", null));
+            Assert.Equal(0, Register(language, "third", null));
+            // a rename to another task's name
+            Assert.Equal(1, Register(language, "second", "third"));
+            DataList list = new DataList(language);
+            list.Backup_List_Read(false);
+            Assert.Equal(new[] { "third", "second" }, list.BackupTask_List.Select(t => t.TaskName).Where(n => n != null));
+
+            // after those saves, a dialog closed unsaved asks first
+            using (DlgSettingBackupMode dialog = new DlgSettingBackupMode(language))
+            {
+                dialog.Show();
+                Assert.Equal(1, Boxes(dialog.Close));
+            }
+        }
+
+        [Fact]
+        public void CloseCancelledOverUnsavedReplicationEditsKeepsTheResyncWorker()
+        {
+            Install();
+            DlgMainSetting form = null;
+            Boxes(() => form = new DlgMainSetting(new TeraSyncCore()));
+            using (form)
+            {
+                form.Show();
+                DlgMainSetting.replication_flag = true;
+                Field<ToolStripButton>(form, "m_TBtnResync").Enabled = false;
+                // the unsaved-changes warning, answered Cancel
+                Assert.Equal(1, Boxes(() => typeof(DlgMainSetting).GetMethod("m_BtnOk_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty })));
+                Assert.True(Field<Thread>(form, "thread_rsync").IsAlive);
+                DlgMainSetting.replication_flag = false;
+                DlgMainSetting.thread_end = false;
+            }
+        }
+
+        [Fact]
+        public void RetryWaitWhoseTimeRanOutBeforeItStartedReportsTheTimeout()
+        {
+            SleepTimer timer = new SleepTimer();
+            timer.SetTimer(1);
+            Thread.Sleep(200);
+            Assert.True(timer.StartTimer());
+            timer.ClearTimer();
         }
 
         [Fact]

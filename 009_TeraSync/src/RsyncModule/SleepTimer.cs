@@ -28,6 +28,8 @@ namespace RsyncModule
 		{
 			TimerFinish = new AutoResetEvent(false);
 			dgtTimer = new TimerCallback(TimeOutCallback);
+			// Reset before the timer starts so an early break returns false.
+			Result = false;
 
 			// Period -1 makes the timer fire once only.
 			timer = new Timer(dgtTimer, this, _msec, -1);
@@ -37,8 +39,6 @@ namespace RsyncModule
 		//タイマ処理開始
 		public bool StartTimer()
 		{
-			// Reset before waiting so an early break returns false.
-			Result = false;
 			TimerFinish.WaitOne();
 			return Result;
 		}
@@ -47,7 +47,9 @@ namespace RsyncModule
 		public void ClearTimer()
 		{
 			dgtTimer = null;
+			timer.Dispose();
 			timer = null;
+			TimerFinish.Close();
 			TimerFinish = null;
 		}
 		

@@ -405,9 +405,9 @@ namespace TeraSync
 
 						bool success = true;
 						// Retries are counted in addition to the first attempt. For example, a
-						// MaxRetry of 2 gives 3 rsync runs at most.
+						// MaxRetry of 2 gives 3 rsync runs at most. An abort ends the attempts.
 						int tryMax = RsyncModule.RsyncSetting.MaxRetry + 1;
-						for (int tryCnt = 0; tryCnt < tryMax; tryCnt++)
+						for (int tryCnt = 0; tryCnt < tryMax && thread_flag; tryCnt++)
 						{
 							try
 							{
@@ -451,6 +451,7 @@ namespace TeraSync
 								{
 									readThread.Abort();
 								}
+								rsyncProc.Dispose();
 
 								// Any stderr output is passed to Error_Code_Check. Output that the
 								// check does not accept leads to a wait of RetryInterval seconds
@@ -1412,6 +1413,11 @@ namespace TeraSync
 					answer = MessageBox.Show(cLanguage.GetLangText("Msg_Question_03"), cLanguage.GetLangText("Msg_Title_Question"), MessageBoxButtons.OKCancel, MessageBoxIcon.Question);
 					if (answer == DialogResult.OK)
 					{
+						// The flags are cleared before the wait is broken, so the woken worker sees
+						// the abort.
+						Rsync_Com.thread_flag = false;
+						thread_flag = false;
+
 						//リトライ待機中のスリープタイマーを解除する
 						try
 						{
@@ -1433,9 +1439,6 @@ namespace TeraSync
 						}
 
 						m_ProgBarReplication.Style = ProgressBarStyle.Blocks;
-
-						Rsync_Com.thread_flag = false;
-						thread_flag = false;
 
 						// The pause covers one 500 ms poll of the worker, so it can see the
 						// cleared flag and kill rsync before the controls are enabled again.
@@ -1900,6 +1903,13 @@ namespace TeraSync
 
 		private void m_BtnOk_Click(object sender, EventArgs e)
 		{
+			// Unsaved replication edits: FormClosing asks first and stops the worker only once the
+			// close is confirmed.
+			if ((replication_flag == true) && (m_TBtnResync.Enabled == false))
+			{
+				this.Close();
+				return;
+			}
 			//スレッドにOKを渡す
 			thread_end = false;
 			//スレッド待機

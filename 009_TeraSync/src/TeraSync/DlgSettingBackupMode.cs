@@ -624,6 +624,7 @@ namespace TeraSync
                         // パスワードを保存
                         DlgMainSetting.Password_String = password.Password;
                     }
+                    password.Dispose();
                 }
                 else
                 {
@@ -648,14 +649,19 @@ namespace TeraSync
                 {
                     // The list has 32 fixed slots. When editing, the slot is found by the name
                     // captured at load time, so a rename keeps the same slot. If that name is not
-                    // found, set_OK stays false and the limit message is shown.
+                    // found, set_OK stays false and the limit message is shown. A new name that
+                    // another slot holds aborts with Msg_Error_16.
                     for (int i = 0; i < 32; i++)
                     {
                         if (list_obj.BackupTask_List[i].TaskName == this.TaslName_old)
                         {
                             this.m_CoreObj.Set_BackupList(ref list_obj.BackupTask_List[i], this.m_DataObj);
                             set_OK = true;
-                            break;
+                        }
+                        else if (list_obj.BackupTask_List[i].TaskName == this.m_DataObj.TaskName)
+                        {
+                            MessageBox.Show(this.cLanguage.GetLangText("Msg_Error_16"), this.cLanguage.GetLangText("Msg_Title_Error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            return;
                         }
                     }
                 }
@@ -664,14 +670,13 @@ namespace TeraSync
                 {
                     // Slots are scanned in order. A null name marks a free slot, which is how
                     // delete_task frees one, and the first free slot takes the task. A matching
-                    // name met before the first free slot aborts with Msg_Error_16.
+                    // name in any slot aborts with Msg_Error_16.
                     for (int i = 0; i < 32; i++)
                     {
-                        if (list_obj.BackupTask_List[i].TaskName == null)
+                        if (list_obj.BackupTask_List[i].TaskName == null && !set_OK)
                         {
                             this.m_CoreObj.Set_BackupList(ref list_obj.BackupTask_List[i], this.m_DataObj);
                             set_OK = true;
-                            break;
                         }
                         else
                         {

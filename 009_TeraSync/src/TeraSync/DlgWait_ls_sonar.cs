@@ -80,7 +80,7 @@ namespace TeraSync
 
         public void ReStart_Thread()
         {
-            // Starts true; each failed Stop or Start below sets it false.
+            // Starts true; each failed Stop or Start below, or any other exception, sets it false.
             this.error = true;
             this.Wait_thread = new System.Threading.Thread(new ThreadStart(this.Service_ReStart));
             this.Wait_thread.Start();
@@ -107,9 +107,9 @@ namespace TeraSync
                         }));
                     }
                 }
-                // Polls every 500 ms until the service reports Stopped. If it is seen Running
-                // again, it waits 3000 ms (0xbb8) and asks it to stop once more.
-                while (controller.Status != ServiceControllerStatus.Stopped)
+                // Polls every 500 ms until the service reports Stopped or a Stop has failed. If it
+                // is seen Running again, it waits 3000 ms (0xbb8) and asks it to stop once more.
+                while (this.error && controller.Status != ServiceControllerStatus.Stopped)
                 {
                     controller.Refresh();
                     if (controller.Status == ServiceControllerStatus.Running)
@@ -156,6 +156,7 @@ namespace TeraSync
             }
             catch (Exception exception)
             {
+                this.error = false;
                 MessageBox.Show(this.cLanguage.GetLangText("Msg_Error_37") + "\r\n" + exception.Message, this.cLanguage.GetLangText("Msg_Title_Error"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
             this.Thread_flag = false;
