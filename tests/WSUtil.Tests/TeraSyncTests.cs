@@ -52,6 +52,12 @@ namespace WSUtil.Tests
             return (int)args[0];
         }
 
+        /// <summary>Clicks the form's OK (its m_BtnOk_Click).</summary>
+        private static void ClickOk(Form form)
+        {
+            form.GetType().GetMethod("m_BtnOk_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty });
+        }
+
         /// <summary>Runs the action, closing each message box that it shows (Cancel, where the box has it); returns how many it showed.</summary>
         private static int Boxes(Action action)
         {
@@ -89,7 +95,7 @@ namespace WSUtil.Tests
                 }
                 dialog.s_TaskName = name;
                 Field<ComboBox>(dialog, "m_CboRunningUnitList").SelectedIndex = (int)BackupTask.JOBUNIT.RUN_DAY;
-                return Boxes(() => typeof(DlgSettingBackupMode).GetMethod("m_BtnOk_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, new object[] { null, EventArgs.Empty }));
+                return Boxes(() => ClickOk(dialog));
             }
         }
 
@@ -123,7 +129,7 @@ namespace WSUtil.Tests
                 DataGridView grid = Field<DataGridView>(dialog, "m_GridTargetFolderList");
                 grid.Rows.Add(Root + "/src/docs", "localhost/backup");
                 grid.Rows.Add(Root + "/src/docs/sub", "localhost/other");
-                typeof(DlgSettingBackupMode).GetMethod("m_BtnOk_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, new object[] { null, EventArgs.Empty });
+                ClickOk(dialog);
                 Assert.True(dialog.Task_Save_Flag);
             }
 
@@ -193,7 +199,7 @@ namespace WSUtil.Tests
                 DlgMainSetting.replication_flag = true;
                 Field<ToolStripButton>(form, "m_TBtnResync").Enabled = false;
                 // the unsaved-changes warning, answered Cancel
-                Assert.Equal(1, Boxes(() => typeof(DlgMainSetting).GetMethod("m_BtnOk_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty })));
+                Assert.Equal(1, Boxes(() => ClickOk(form)));
                 Assert.True(Field<Thread>(form, "thread_rsync").IsAlive);
                 DlgMainSetting.replication_flag = false;
                 DlgMainSetting.thread_end = false;
