@@ -207,6 +207,20 @@ namespace WSUtil.Tests
         }
 
         [Fact]
+        public void DiscoveryThatFailsBeforeTheWaitIsShownIsReportedAndTheWaitCloses()
+        {
+            CLanguage language = Install();
+            using (DlgWait_ls_sonar wait = new DlgWait_ls_sonar(language))
+            {
+                // no ls.exe here, so the discovery fails at once
+                wait.Start_Thread(false);
+                Thread.Sleep(500);
+                Assert.True(Field<Thread>(wait, "Wait_thread").IsAlive);
+                Assert.Equal(1, Boxes(() => wait.ShowDialog()));
+            }
+        }
+
+        [Fact]
         public void RetryWaitWhoseTimeRanOutBeforeItStartedReportsTheTimeout()
         {
             SleepTimer timer = new SleepTimer();

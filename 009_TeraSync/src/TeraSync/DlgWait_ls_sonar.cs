@@ -83,6 +83,8 @@ namespace TeraSync
             // Starts true; each failed Stop or Start below, or any other exception, sets it false.
             this.error = true;
             this.Wait_thread = new System.Threading.Thread(new ThreadStart(this.Service_ReStart));
+            // The worker's Invoke needs the dialog's handle, which ShowDialog would make only later.
+            this.CreateHandle();
             this.Wait_thread.Start();
         }
 
@@ -252,6 +254,8 @@ namespace TeraSync
             {
                 this.Wait_thread = new System.Threading.Thread(new ThreadStart(this.Sonar_Control_Discover));
             }
+            // The worker's Invoke needs the dialog's handle, which ShowDialog would make only later.
+            this.CreateHandle();
             this.Wait_thread.Start();
         }
 
