@@ -177,8 +177,8 @@ namespace WSUtil.Tests
         {
             Start("Kiri");
             string smartctl = Path.Combine(TestInstall.Root, "ExampleVendor/WSUtil/micon/bin/smartctl.exe");
-            File.Copy(Path.Combine(TestInstall.Bin, "../../../../../stubs/Smartctl/smartctl.exe"), smartctl);
             File.WriteAllText(smartctl, "#!/bin/sh\nexec sleep 20\n");
+            Process.Start("chmod", "+x " + smartctl).WaitForExit();
             Stopwatch watch = Stopwatch.StartNew();
             new SmartToolManager().DoScan(1);
             Assert.InRange(watch.ElapsedMilliseconds, 0, 10000);
