@@ -2,7 +2,7 @@
  * Mono's dllmap in dllmap.config). Reads the ini file for the key of the section (names match without case),
  * copies its value, or the default, into the buffer, and returns its length. Backslashes in the file name are
  * read as slashes.
- * Built by 008_Replication/Replication.csproj: gcc -shared -fPIC -o bin/libprofile.so profile.c */
+ * Built by Replication/Replication.csproj: gcc -shared -fPIC -o bin/libprofile.so profile.c */
 #include <stdio.h>
 #include <string.h>
 #include <strings.h>
