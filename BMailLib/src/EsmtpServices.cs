@@ -80,13 +80,13 @@ namespace BUG.NorvaTor.Buffalo.Nas.BMailLib
                     //               v
                     // 250-AUTH PLAIN LOGIN CRAM-MD5
                     // 250-AUTH=PLAIN LOGIN CRAM-MD5
-                    string             s  = match.Groups["params"].ToString().ToUpper();
-                    string[]           ar = s.Split();
+                    string             authParams = match.Groups["params"].ToString().ToUpper();
+                    string[]           authNames  = authParams.Split();
                     
                     //
                     // 認証方法列挙に変換
                     //
-                    foreach (string auth in ar)
+                    foreach (string auth in authNames)
                     {
                         switch (auth)
                         {
