@@ -50,9 +50,9 @@ namespace RalneVia {
 			var acceptedCommandsFieldInfo = typeof (ServiceBase).GetField("acceptedCommands" ,  System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
 			if(acceptedCommandsFieldInfo != null){
 				var value = (int)acceptedCommandsFieldInfo.GetValue(this);
-				// 256 is 0x100, the same bit as SERVICE_ACCEPT_PRESHUTDOWN, so the SCM sends
+				// With the SERVICE_ACCEPT_PRESHUTDOWN bit (0x100) set, the SCM sends
 				// control 0xf which arrives in OnCustomCommand.
-				acceptedCommandsFieldInfo.SetValue(this, value | 256);
+				acceptedCommandsFieldInfo.SetValue(this, value | SERVICE_ACCEPT_PRESHUTDOWN);
 			}
 		}
 
