@@ -16,7 +16,6 @@ using ValbetiaSettingFileLibrary;
 using ValbetiaErrorActionLibrary;
 using ValbetiaMiconLibrary;
 using ValbetiaAppLogLibrary;
-using RalneVia;
 using LorreRio;
 
 namespace RalneVia {
