@@ -316,7 +316,7 @@ namespace RalneVia {
 		/// Static because it only touches static state; a failure arms the countdown, while
 		/// recovery or a disabled setting disarms it and restarts the delay.
 		/// </summary>
-		public static void CoolingFanFailureOccured(object obj , CoolingFailureEventArgs e){
+		public static void CoolingFanFailureOccured(object sender , CoolingFailureEventArgs e){
 			var enableShutdown = ValbetiaSettingFileMicon.items.dashboard.enableShutdownOnTempError;
 			if(enableShutdown && !e.Recovery){
 				orderedToForceShutdown = true;
