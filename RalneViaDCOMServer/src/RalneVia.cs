@@ -3,8 +3,6 @@ using System.Runtime.InteropServices;
 
 using LorreRio;
 using ValbetiaErrorStructLibrary;
-using BufNamedPipeClient = ValbetiaErrorStructLibrary.ValbetiaNamedPipeClient;
-using BufErrorStructDetailSerializable = ValbetiaErrorStructLibrary.ValbetiaErrorStructDetailSerializable;
 
 //-------------------------------------------------------------
 // 説明
@@ -34,7 +32,7 @@ public class RalneVia : IRalneVia
         string errMessage = "";
 
         // 名前付きパイプを介してルートデクラに伝える。
-        BufNamedPipeClient client = new BufNamedPipeClient();
+        ValbetiaNamedPipeClient client = new ValbetiaNamedPipeClient();
         // Forwards the request over the named pipe under the "RALNEVIA" identity and returns
         // the reply unchanged.
         errMessage = client.ACP_Requet("RALNEVIA");
@@ -66,10 +64,10 @@ public class RalneVia : IRalneVia
             System.Globalization.DateTimeFormatInfo.InvariantInfo,
             System.Globalization.DateTimeStyles.None);
 
-        BufErrorStructDetailSerializable serializableObj = new BufErrorStructDetailSerializable(ei, code, tType, target, errorRecovery, occurDT);
+        ValbetiaErrorStructDetailSerializable serializableObj = new ValbetiaErrorStructDetailSerializable(ei, code, tType, target, errorRecovery, occurDT);
 
         // 名前付きパイプを介してルートデクラに伝える。
-        BufNamedPipeClient client = new BufNamedPipeClient();
+        ValbetiaNamedPipeClient client = new ValbetiaNamedPipeClient();
         client.EINotification(serializableObj, "RALNEVIA");
 
         // True only means the pipe call returned without throwing; it says nothing about how the
