@@ -29,15 +29,11 @@ public class RalneVia : IRalneVia
     // 送出
     public string GetAcpError()
     {
-        string errMessage = "";
-
         // 名前付きパイプを介してルートデクラに伝える。
         ValbetiaNamedPipeClient client = new ValbetiaNamedPipeClient();
         // Forwards the request over the named pipe under the "RALNEVIA" identity and returns
         // the reply unchanged.
-        errMessage = client.ACP_Requet("RALNEVIA");
-
-        return errMessage;
+        return client.ACP_Requet("RALNEVIA");
     }
 
     //--------------------------------------------------------
