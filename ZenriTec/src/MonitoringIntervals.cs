@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using LorreRio;
-using BufSettingFileMicon = ValbetiaSettingFileLibrary.ValbetiaSettingFileMicon;
+using ValbetiaSettingFileLibrary;
 using ValbetiaTranslationLibrary;
 
 namespace ZenriTec
@@ -28,11 +28,11 @@ namespace ZenriTec
         /// </summary>
         public MonitoringIntervals()
         {
-            Temperature = new TimeInterval(BufSettingFileMicon.items.interval.temperature);
-            FanSpeed = new TimeInterval(BufSettingFileMicon.items.interval.fanSpeed);
-            this.HddStatus = new TimeInterval(BufSettingFileMicon.items.interval.hddStatus);
-            HddConnection = new TimeInterval(BufSettingFileMicon.items.interval.hddConnection);
-            Psu = new TimeInterval(BufSettingFileMicon.items.interval.psu);
+            Temperature = new TimeInterval(ValbetiaSettingFileMicon.items.interval.temperature);
+            FanSpeed = new TimeInterval(ValbetiaSettingFileMicon.items.interval.fanSpeed);
+            this.HddStatus = new TimeInterval(ValbetiaSettingFileMicon.items.interval.hddStatus);
+            HddConnection = new TimeInterval(ValbetiaSettingFileMicon.items.interval.hddConnection);
+            Psu = new TimeInterval(ValbetiaSettingFileMicon.items.interval.psu);
 
             intervals.Add(Temperature);
             intervals.Add(FanSpeed);

@@ -10,7 +10,6 @@ using System.Security.AccessControl;
 using System.Security.Principal;
 using System.Management;
 using LanguageXML;
-using BufWinInfo = ValbetiaWinInfoLibrary.ValbetiaWinInfo;
 using ValbetiaWinInfoLibrary;
 using ValbetiaAppLogLibrary;
 
@@ -135,7 +134,7 @@ namespace ZenriTec
         {
             scsiBusToSerialNumber = new Dictionary<int, string>();
 
-            List<WinSmartInfo> list = BufWinInfo.GetSmartInfo();
+            List<WinSmartInfo> list = ValbetiaWinInfo.GetSmartInfo();
             foreach (var item in list)
             {
                 // Dictionary.Add throws if two entries report the same SCSI bus.

@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using BufTranslationWrapper = ValbetiaTranslationLibrary.ValbetiaTranslationWrapper;
+using ValbetiaTranslationLibrary;
 using LorreRio;
 using System.Management;
 using ValbetiaSettingFileLibrary;
-using BufAppLogLibrary = ValbetiaAppLogLibrary;
+using ValbetiaAppLogLibrary;
 using LanguageXML;
 using System.Text.RegularExpressions;
 
@@ -134,7 +134,7 @@ namespace ZenriTec
         /**
 		 * HDDの状態をスキャン
 		 **/
-        public List<SoftRaidStatusInfomation> DoScan(BufTranslationWrapper bt)
+        public List<SoftRaidStatusInfomation> DoScan(ValbetiaTranslationWrapper bt)
         {
             List<SoftRaidStatusInfomation> infoList = new List<SoftRaidStatusInfomation>();
 
@@ -145,7 +145,7 @@ namespace ZenriTec
             // error.
             if (sResult == "")
             {
-                BufAppLogLibrary.Logger.Notice("To skip the processing DoScan (stdoutput == null)");
+                Logger.Notice("To skip the processing DoScan (stdoutput == null)");
                 return infoList;
             }
             sResult = sResult.ToLower();
@@ -244,7 +244,7 @@ namespace ZenriTec
         /**
 		 * HDDの状態(e??)を取得する
 		 **/
-        public List<uint> DoScanError(BufTranslationWrapper bt)
+        public List<uint> DoScanError(ValbetiaTranslationWrapper bt)
         {
             List<uint> infoList = new List<uint>();
             
@@ -255,7 +255,7 @@ namespace ZenriTec
             bt.GetListDisk(out sResult);
             if (sResult == "")
             {
-                BufAppLogLibrary.Logger.Notice("DISKPART LIST DISK fail");
+                Logger.Notice("DISKPART LIST DISK fail");
                 return infoList;
             }
             sResult = sResult.ToLower();
@@ -267,7 +267,7 @@ namespace ZenriTec
             List<string> datas = extractListDiskData(sResult);
             if (datas.Count == 0)
             {
-                BufAppLogLibrary.Logger.Notice("DISKPART LIST DISK invalid");
+                Logger.Notice("DISKPART LIST DISK invalid");
                 return infoList;
             }
             foreach (string s in datas)
@@ -303,7 +303,7 @@ namespace ZenriTec
                 bt.GetDetailDisk(uint.Parse(tmpNoStr.Substring(index + 1)), out sResult);
                 if (sResult == "")
                 {
-                    BufAppLogLibrary.Logger.Notice("DISKPART DETAIL DISK fail");
+                    Logger.Notice("DISKPART DETAIL DISK fail");
                     continue;
                 }
 
@@ -318,7 +318,7 @@ namespace ZenriTec
                 int hddno = this.extractDetailDiskPath(sResult);
                 if (hddno < 0)
                 {
-                    BufAppLogLibrary.Logger.Notice("DISKPART DETAIL DISK invalid");
+                    Logger.Notice("DISKPART DETAIL DISK invalid");
                     continue;
                 }
                 infoList.Add((uint)hddno);
