@@ -176,7 +176,7 @@ namespace ZenriTec
 
             // smartctl device names use letters, so index 0 is /dev/hda, 1 is /dev/hdb, and so on.
             string arg = "-i /dev/hd";
-            int code = (int)'a' + (int)_smartIndex;
+            int code = 'a' + (int)_smartIndex;
             arg += (char)code;
 
             int exitcode;
@@ -211,7 +211,7 @@ namespace ZenriTec
         // セクタ長さ取得
         private uint GetSectorSize(uint _hddNo)
         {
-            uint sectorSize = (uint)0;
+            uint sectorSize = 0;
 
             // Sector size is queried by the smartctl index via /dev/pdN, not by the SCSI bus.
             string arg = string.Format("-a /dev/pd{0:D}", _hddNo);
@@ -240,12 +240,12 @@ namespace ZenriTec
                 {
                     if(data.IndexOf("4096") >= 0)
                     {
-                        sectorSize = (uint)4096;
+                        sectorSize = 4096;
                         break;
                     }
                     else if(data.IndexOf("512") >= 0)
                     {
-                        sectorSize = (uint)512;
+                        sectorSize = 512;
                         break;
                     }
                     break;
@@ -310,7 +310,7 @@ namespace ZenriTec
             info.hddNo = _hddNo;
 
             string arg = "-A /dev/hd";
-            int code = (int)'a' + (int)_hddNo;
+            int code = 'a' + (int)_hddNo;
             arg += (char)code;
 
             List<string> result = getResultList(arg, _hddNo);
