@@ -1146,8 +1146,7 @@ namespace ZenriTec
                     {
                         isSuccess_A_SMART[i] = false;
                     }
-                    List <WinSmartInfo> pdInfoWin = new List<WinSmartInfo>();
-                    pdInfoWin = ValbetiaWinInfo.GetSmartInfo();
+                    List<WinSmartInfo> pdInfoWin = ValbetiaWinInfo.GetSmartInfo();
                     int pdInfoWinCount = pdInfoWin.Count;
                     if (pdInfoWinCount < this.maxHdd)
                     {
@@ -1248,7 +1247,7 @@ namespace ZenriTec
                         return;
                     }
                 }else{
-                    List<SoftRaidStatusInfomation> ldInfoSoft = new List<SoftRaidStatusInfomation>();
+                    List<SoftRaidStatusInfomation> ldInfoSoft;
                     SoftRaidStatusChecker softStatus = new SoftRaidStatusChecker();
                     ldInfoSoft = softStatus.DoScan(wrapper);
                     int count = ldInfoSoft.Count;
@@ -1277,7 +1276,7 @@ namespace ZenriTec
                 {
                     diskCom.DoScan((uint)maxHdd);
                 }
-                bool E30AlreadyExists = false, E30 = false, E90 = false;
+                bool E30AlreadyExists = false, E30 = false;
                 bool ErrHdIsRebuild = false;
                 bool errHdLDIsAssigned = false;
                 bool badSectors = false;
@@ -1561,7 +1560,6 @@ namespace ZenriTec
                 bool ErrArrayIsBeingChecked = false;
                 bool ErrLDIsMigrating = false;
                 bool isRebuilding = false;
-                bool isPatrol = false;
                 if (ldInfo.Length > 0)
                 {
                     for (int i = 0; i < ldInfo.Length; i++)
@@ -1707,8 +1705,7 @@ namespace ZenriTec
             }
             if (!hasRAIDCard)
             {
-                List<DriveLetterInfo> driveLetterInfo = new List<DriveLetterInfo>();
-                driveLetterInfo = ValbetiaWinInfo.GetDriveLetterInfo();
+                List<DriveLetterInfo> driveLetterInfo = ValbetiaWinInfo.GetDriveLetterInfo();
                 string systemDriveLetter = ValbetiaWinInfo.GetSystemDriveLetter();
                 for (int i = 0; i < maxHdd; i++)
                 {
@@ -1895,9 +1892,7 @@ namespace ZenriTec
         }
         bool QueryBrokenHdd(string productName, string signature)
         {
-            bool status = false;
-            status = GetRegistoryBrokenHdd(productName, signature);
-            return status;
+            return GetRegistoryBrokenHdd(productName, signature);
         }
 
         void SetRegistoryBrokenHdd(string productName, string signature)
