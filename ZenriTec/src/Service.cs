@@ -73,7 +73,7 @@ namespace ZenriTec
         List<ValbetiaErrorStructDetail> errorInformation = new List<ValbetiaErrorStructDetail>();
         protected BT_FAN_SPEED previousSettingFanSpeed = BT_FAN_SPEED.BT_FAN_SPEED_STOP;
 
-        EventLog objEventLog = new EventLog();
+        EventLog systemEventLog = new EventLog();
 
         public Service()
         {
@@ -454,10 +454,10 @@ namespace ZenriTec
             const string logName = "system";
             try
             {
-                objEventLog.MachineName = ".";
-                objEventLog.Log = logName;
-                objEventLog.EnableRaisingEvents = true;
-                objEventLog.EntryWritten += new EntryWrittenEventHandler(EventLog_EventWrote);
+                systemEventLog.MachineName = ".";
+                systemEventLog.Log = logName;
+                systemEventLog.EnableRaisingEvents = true;
+                systemEventLog.EntryWritten += new EntryWrittenEventHandler(EventLog_EventWrote);
             }
             catch (Exception e)
             {
@@ -981,10 +981,10 @@ namespace ZenriTec
             Logger.Debug("DoCheckHddConnection");
             using(ValbetiaTranslationWrapper wrapper = new ValbetiaTranslationWrapper())
             {
-                bool wsResult = false;
+                bool isSucceeded = false;
                 BT_HDD_INFORMATION[] hddInfo = { };
-                wsResult = wrapper.GetHddInformation(ref hddInfo);
-                if (wsResult)
+                isSucceeded = wrapper.GetHddInformation(ref hddInfo);
+                if (isSucceeded)
                 {
                     bool connected = false;
                     bool power = false;
@@ -1127,7 +1127,7 @@ namespace ZenriTec
             Logger.Debug("DoCheckHddStatus");
             using(ValbetiaTranslationWrapper wrapper = new ValbetiaTranslationWrapper())
             {
-                SmartToolManager diskCom = new SmartToolManager();
+                SmartToolManager smartTool = new SmartToolManager();
 
                 CheckSystemDrive();
 
@@ -1141,10 +1141,10 @@ namespace ZenriTec
                 }else{
                     // This tracks which bays were seen in the WMI SMART list, so that unseen bays
                     // can be logged afterwards.
-                    bool[] isSuccess_A_SMART = new bool[this.maxHdd];
+                    bool[] smartInfoFound = new bool[this.maxHdd];
                     for (int i = 0; i < this.maxHdd; i++)
                     {
-                        isSuccess_A_SMART[i] = false;
+                        smartInfoFound[i] = false;
                     }
                     List<WinSmartInfo> pdInfoWin = ValbetiaWinInfo.GetSmartInfo();
                     int pdInfoWinCount = pdInfoWin.Count;
@@ -1212,7 +1212,7 @@ namespace ZenriTec
                                     Logger.Notice("HDD" + i.ToString() + " SMART information could not be obtained (model empty)");
                                 }
                                 // A powered-off disk keeps the default entry, but is still counted
-                                // as seen at 1109.
+                                // as seen in smartInfoFound.
                                 if (nasInfo.DiskInfoCollection[logNo].DiskPowerOn)
                                 {
                                     pdInfo[logNo].productName = wsi.Model;
@@ -1224,13 +1224,13 @@ namespace ZenriTec
                                 {
                                     Logger.Debug("HDD" + i.ToString() + " DiskPowerOn = false (SMART info does not copy to the PD info");
                                 }
-                                isSuccess_A_SMART[logNo] = true;
+                                smartInfoFound[logNo] = true;
                             }
                         }
                     }
                     for (int i = 0; i < maxHdd; i++)
                     {
-                        if (!isSuccess_A_SMART[i])
+                        if (!smartInfoFound[i])
                         {
                             Logger.Notice("HDD" + i.ToString() + " SMART information could not be obtained");
                         }
@@ -1254,19 +1254,19 @@ namespace ZenriTec
                     if(count != 0) {
                         ldInfo = new BT_MCI_LD_INFORMATION[count];
                         ldInfoRebuild = new bool[count];
-                        for(int UserLD = 0; UserLD < count; UserLD++){
-                            ldInfo[UserLD].initialize = false;
-                            ldInfo[UserLD].checkConsistency = false;
-                            ldInfo[UserLD].migration = false;
-                            if(ldInfoSoft[UserLD].status == SoftRaidStatus.SRS_DEGRADE){
-                                ldInfo[UserLD].state = BT_MCI_LD_STATE.BT_MCI_LD_STATE_DEGRADED;
+                        for(int ld = 0; ld < count; ld++){
+                            ldInfo[ld].initialize = false;
+                            ldInfo[ld].checkConsistency = false;
+                            ldInfo[ld].migration = false;
+                            if(ldInfoSoft[ld].status == SoftRaidStatus.SRS_DEGRADE){
+                                ldInfo[ld].state = BT_MCI_LD_STATE.BT_MCI_LD_STATE_DEGRADED;
                             }else{
-                                ldInfo[UserLD].state = BT_MCI_LD_STATE.BT_MCI_LD_STATE_OPTIMAL;
+                                ldInfo[ld].state = BT_MCI_LD_STATE.BT_MCI_LD_STATE_OPTIMAL;
                             }
-                            if(ldInfoSoft[UserLD].status == SoftRaidStatus.SRS_REBUILDING){
-                                ldInfoRebuild[UserLD] = true;
+                            if(ldInfoSoft[ld].status == SoftRaidStatus.SRS_REBUILDING){
+                                ldInfoRebuild[ld] = true;
                             }else{
-                                ldInfoRebuild[UserLD] = false;
+                                ldInfoRebuild[ld] = false;
                             }
                         }
                     }
@@ -1274,7 +1274,7 @@ namespace ZenriTec
                 }
 
                 {
-                    diskCom.DoScan((uint)maxHdd);
+                    smartTool.DoScan((uint)maxHdd);
                 }
                 bool E30AlreadyExists = false, E30 = false;
                 bool ErrHdIsRebuild = false;
@@ -1305,7 +1305,7 @@ namespace ZenriTec
                         {
                             nasInfo.DiskInfoCollection[i].DiskName = pdInfo[i].productName;
                             nasInfo.DiskInfoCollection[i].DiskCapacityInGB = pdInfo[i].rawSize;
-                            nasInfo.DiskInfoCollection[i].DiskSectorSize = diskCom.driveData[i].sectorSize;
+                            nasInfo.DiskInfoCollection[i].DiskSectorSize = smartTool.driveData[i].sectorSize;
 
                             E30AlreadyExists = HdFailFile.Exists(i + 1);
 
@@ -2085,7 +2085,7 @@ namespace ZenriTec
 
         private void StopMonitoringEventLog()
         {
-            objEventLog.EntryWritten -= new EntryWrittenEventHandler(EventLog_EventWrote);
+            systemEventLog.EntryWritten -= new EntryWrittenEventHandler(EventLog_EventWrote);
         }
 
         protected override void OnShutdown()
