@@ -87,7 +87,7 @@ namespace ZenriTec
                 }
                 if(File.Exists(DisableCheckBrokenHddPath)){
                     // The presence of this file alone turns off the registry lookup for broken
-                    // disks at 1205.
+                    // disks in DoCheckHddStatus.
                     enableRecheckBrokenHdd = false;
                 }
             }
