@@ -83,7 +83,7 @@ namespace ZenriTec
                 if(File.Exists(EnableZenriTecDebugLogPath)){
                     // The presence of this file alone enables level-8 logging. Its content is not
                     // read.
-                    Logger.Instance.SetLogLevel(8);
+                    Logger.Instance.SetLogLevel(LogLevel.DEBUG);
                 }
                 if(File.Exists(DisableCheckBrokenHddPath)){
                     // The presence of this file alone turns off the registry lookup for broken
