@@ -545,7 +545,7 @@ namespace RAIDBuilder
                                 // that value exactly (ordinal, case-sensitive).
                                 if (systemDrive == s)
                                 {
-                                    hddstr[2] = true;
+                                    hddstr[LVTAG_DRIVELIST_HASSYSTEMDRIVE] = true;
                                     break;
                                 }
                             }
@@ -561,7 +561,7 @@ namespace RAIDBuilder
                             listView1.Items[num].BackColor = Color.Gray;
                         }
 
-                        if ((bool)hddstr[2])
+                        if ((bool)hddstr[LVTAG_DRIVELIST_HASSYSTEMDRIVE])
                         {
                             //YAM108 the system drive is fixed as checked for the system RAID
                             if (bSignedSysDrv)
@@ -888,11 +888,11 @@ namespace RAIDBuilder
                     return true;
                 }
 
-                diskpart_index.Add(tag[1].ToString());
-                isGPTTarget.Add((bool)tag[3]);
-                diskSize.Add((ulong)tag[4]);
-                sectorSize.Add((ulong)tag[5]);
-                unLogicalSize.Add((ulong)tag[6]);
+                diskpart_index.Add(tag[LVTAG_DRIVELIST_INDEXNO].ToString());
+                isGPTTarget.Add((bool)tag[LVTAG_DRIVELIST_ISGPTDRIVE]);
+                diskSize.Add((ulong)tag[LVTAG_DRIVELIST_DISKSIZE]);
+                sectorSize.Add((ulong)tag[LVTAG_DRIVELIST_SECTORSIZE]);
+                unLogicalSize.Add((ulong)tag[LVTAG_DRIVELIST_UNLOGICALSIZE]);
             }
 
             // MBR disks over 2TB can not be used
@@ -1120,7 +1120,7 @@ namespace RAIDBuilder
             }
 
             // The system drive can not be turned off
-            if ((bool)tag[2])
+            if ((bool)tag[LVTAG_DRIVELIST_HASSYSTEMDRIVE])
             {
                 ProcessingDialog.Value = 10;
                 ProcessingDialog.Close();
@@ -1128,7 +1128,7 @@ namespace RAIDBuilder
                 return true;
             }
 
-            int scsiBus = Convert.ToInt32(tag[0]);
+            int scsiBus = Convert.ToInt32(tag[LVTAG_DRIVELIST_SCSIBUSNO]);
             powerOffBase = Environment.GetEnvironmentVariable("ProgramFiles(x86)") + "\\ExampleVendor\\WSUtil\\micon\\etc\\hdoff-";
             // There is one marker file per bay, named with the 1-based bay number: bus 0 gives
             // hdoff-1. If the file exists, the bay is switched off.
@@ -1160,7 +1160,7 @@ namespace RAIDBuilder
                 // Empty bays have no Tag and are never added to the list.
                 if (itemTag != null)
                 {
-                    int otherBus = Convert.ToInt32(itemTag[0]);
+                    int otherBus = Convert.ToInt32(itemTag[LVTAG_DRIVELIST_SCSIBUSNO]);
                     if (scsiBus.ToString() != otherBus.ToString())
                     {
                         otherFile = powerOffBase + (otherBus + 1).ToString();
@@ -1833,17 +1833,17 @@ namespace RAIDBuilder
                 }
 
                 // addition of ID order for  Diskpart
-                diskpart_index.Add(((ArrayList)listView1.Items[i].Tag)[1].ToString());
+                diskpart_index.Add(tag[LVTAG_DRIVELIST_INDEXNO].ToString());
                 // addition of  SCSIBUSNO.
-                SCSI_index.Add((int)((ArrayList)listView1.Items[i].Tag)[0]);
+                SCSI_index.Add((int)tag[LVTAG_DRIVELIST_SCSIBUSNO]);
                 // addition of system drive flag
-                isSystemTarget.Add((bool)((ArrayList)listView1.Items[i].Tag)[2]);
+                isSystemTarget.Add((bool)tag[LVTAG_DRIVELIST_HASSYSTEMDRIVE]);
                 // addition of GPT flag
-                isGPTTarget.Add((bool)((ArrayList)listView1.Items[i].Tag)[3]);
+                isGPTTarget.Add((bool)tag[LVTAG_DRIVELIST_ISGPTDRIVE]);
                 //Hard drive disk
-                diskSize.Add((ulong)((ArrayList)listView1.Items[i].Tag)[4]);
+                diskSize.Add((ulong)tag[LVTAG_DRIVELIST_DISKSIZE]);
                 //Hard drive Sectorsize
-                sectorSize.Add((ulong)((ArrayList)listView1.Items[i].Tag)[5]);
+                sectorSize.Add((ulong)tag[LVTAG_DRIVELIST_SECTORSIZE]);
             }
 
             // target disk swaps with place if system disk is selected.
