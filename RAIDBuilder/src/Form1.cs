@@ -652,7 +652,7 @@ namespace RAIDBuilder
 
             foreach (DriveInfo drive_info in drive_infos)
             {
-                if (((object)drive_info.DriveType).ToString() == "Removable")
+                if (drive_info.DriveType.ToString() == "Removable")
                 {
                     //Removable devices are ignored
                 }
@@ -1912,7 +1912,7 @@ namespace RAIDBuilder
 
             //checked it if having difference in sectorsize
             bool sectorSizeChk = false;
-            ulong tmpSize = (ulong)sectorSize[0];
+            ulong tmpSize = sectorSize[0];
 
             for (int i = 1; i < sectorSize.Count; i++)
             {
@@ -2911,7 +2911,7 @@ namespace RAIDBuilder
                 // Accepts decimal text only, which covers both the exit codes from CallRaidProc
                 // and the four-digit step codes. "0" shows nothing.
                 int err = int.Parse(errCode);
-                APPLOG("ShowErrorDiag_SystemRAID(err=(0x" + string.Format("{0:X8}", (int)err) + ")");
+                APPLOG("ShowErrorDiag_SystemRAID(err=(0x" + string.Format("{0:X8}", err) + ")");
                 if (err == unchecked((int)0x80042515))
                 {
                     MessageBox.Show(Language.m_lang.GetLangText("IDM_Script_Error_1"), "RAID Builder");
@@ -2920,7 +2920,7 @@ namespace RAIDBuilder
                 {
                     MessageBox.Show(
                         Language.m_lang.GetLangText("IDM_Script_Error_Restore") +
-                        "(0x" + string.Format("{0:X8}", (int)err) + ")",
+                        "(0x" + string.Format("{0:X8}", err) + ")",
                         "RAID Builder");
                 }
             }
