@@ -2899,9 +2899,7 @@ namespace RAIDBuilder
         void ShowInformationDiag(string msg)
         {
             APPLOG("ShowInformationDiag(msg=" + msg + ")");
-            string infomsg1 = msg;
-            infomsg1 = infomsg1.Replace(@"\n", "\n");
-            MessageBox.Show(infomsg1, "RAID Builder");
+            MessageBox.Show(msg.Replace(@"\n", "\n"), "RAID Builder");
         }
 
         void ShowErrorDiag_SystemRAID(string errCode)
@@ -3127,9 +3125,7 @@ namespace RAIDBuilder
             System.Collections.Generic.List<string> stList = new System.Collections.Generic.List<string>();
             try {
                 //Split the BCD output into lines
-                string bcd2 = bcd;
-                bcd2 = bcd2.Trim();
-                string[] retList = bcd2.Split(new char[] { '\n' 
+                string[] retList = bcd.Trim().Split(new char[] { '\n' 
                 }, StringSplitOptions.RemoveEmptyEntries);
 
                 string guid = "";
@@ -3413,8 +3409,6 @@ namespace RAIDBuilder
         //Create a system Mirror
         private bool CreateScript_CreateSystemRAID(List<string> target, List<bool> targetIsGPT, string dir_path, string letter)
         {
-            string volumnLetterMirror = letterMirror;
-
             try
             {
                 using (TextWriter writer = Open(dir_path))
@@ -3446,7 +3440,7 @@ namespace RAIDBuilder
                     //Assign the work letters to the EFI partitions
                     writer.WriteLine("select disk {0}", target[1]);
                     writer.WriteLine("select partition 1");
-                    writer.WriteLine("assign letter=" + volumnLetterMirror);
+                    writer.WriteLine("assign letter=" + letterMirror);
                     // Only the new EFI partition is formatted; the system EFI partition only gets
                     // its letter.
                     writer.WriteLine("format fs=fat32 quick");
@@ -3616,7 +3610,6 @@ namespace RAIDBuilder
 
         private bool CreateBatfile_CopyEfi(string path)
         {
-            string volumnLetterMirror = letterMirror;
             FileStream fileStream = null;
             
             try
@@ -3636,8 +3629,8 @@ namespace RAIDBuilder
                 // robocopy copies the whole system EFI partition with subfolders (/e) and no
                 // retries (/r:0). The exported BCD2 then becomes BCD on the mirror and is deleted
                 // from the system side.
-                w.WriteLine("robocopy " + letterSystem + ":\\ " + volumnLetterMirror + ":\\ /e /r:0");
-                w.WriteLine("rename " + volumnLetterMirror + ":\\EFI\\Microsoft\\Boot\\BCD2 BCD");
+                w.WriteLine("robocopy " + letterSystem + ":\\ " + letterMirror + ":\\ /e /r:0");
+                w.WriteLine("rename " + letterMirror + ":\\EFI\\Microsoft\\Boot\\BCD2 BCD");
                 w.WriteLine("del " + letterSystem + ":\\EFI\\Microsoft\\Boot\\BCD2");
 
                 //close handle
