@@ -421,10 +421,10 @@ namespace RAIDBuilder
         // Function:
         //      Display HDD List 
         // Argument:
-        //  dRet : TRUE marks the mounted drives as checked (Power ON menu)
+        //  bCheckMounted : TRUE marks the mounted drives as checked (Power ON menu)
         //  bSignedSysDrv : TRUE marks the system drive as checked
         //-----------------------------------------------------------------
-        public void ShowDriveInfomation(bool dRet, bool bSignedSysDrv)
+        public void ShowDriveInfomation(bool bCheckMounted, bool bSignedSysDrv)
         {
             // Button prior to completion look deny
             button1.Enabled = false;
@@ -479,11 +479,11 @@ namespace RAIDBuilder
 
             // Fill the rows of the mounted drives
             nCnt = 0;//SCSIBUS-NO index
-            int num = 0;
+            int bay = 0;
             // Puts each reported drive into the row of its bay. The drives are taken in the order
             // GetDiskinfomation returns them, and the error marking only comes out right when that
             // order rises with the bus number. Example with 6 bays and drives on bus 0, 1 and 3:
-            // bus 0 fills row 0 and bus 1 fills row 1. Bus 3 first marks row 2 as an error (num >
+            // bus 0 fills row 0 and bus 1 fills row 1. Bus 3 first marks row 2 as an error (bay >
             // i) and then fills row 3. Because it is the last drive, rows 4 and 5 are marked as
             // errors too.
             for (nCnt = 0; nCnt < hddcnt; nCnt++)
@@ -493,17 +493,17 @@ namespace RAIDBuilder
                 for (int i = nCnt; i < maxHddCount; i++)
                 {
                     //SCSIBUSNO
-                    num = hdd[nCnt].GetSCSIBus();
+                    bay = hdd[nCnt].GetSCSIBus();
 
                     //BufSvc may report SCSIBUSNO=0 for a drive other than the first one.
                     //In that case the disk index is used instead.
-                    if (nCnt !=0 && num == 0)
+                    if (nCnt !=0 && bay == 0)
                     {
-                         num = hdd[nCnt].GetIndex();
+                         bay = hdd[nCnt].GetIndex();
                     }
 
                     //Seek mounting hard drive
-                    if (i == num)
+                    if (i == bay)
                     {
                         //List information of hard disk
                         ArrayList hddstr = new ArrayList();
@@ -534,9 +534,9 @@ namespace RAIDBuilder
                         // store the information in the LIST
                         listView1.Items[i].Tag = hddstr;
 
-                        string[] sze = hdd[nCnt].GetDriveLetter();
+                        string[] letters = hdd[nCnt].GetDriveLetter();
 
-                        foreach (string s in sze)
+                        foreach (string s in letters)
                         {
                             if (s != null)
                             {
@@ -554,11 +554,11 @@ namespace RAIDBuilder
                         // In the Power ON view every present drive is already powered, so it is
                         // shown checked and greyed. HddPowerOn reads these checked rows as drives
                         // to keep on.
-                        if (dRet == true)
+                        if (bCheckMounted == true)
                         {
                             //mounted drives are fixed as checked
-                            listView1.Items[num].Checked = true;
-                            listView1.Items[num].BackColor = Color.Gray;
+                            listView1.Items[bay].Checked = true;
+                            listView1.Items[bay].BackColor = Color.Gray;
                         }
 
                         if ((bool)hddstr[LVTAG_DRIVELIST_HASSYSTEMDRIVE])
@@ -566,12 +566,12 @@ namespace RAIDBuilder
                             //YAM108 the system drive is fixed as checked for the system RAID
                             if (bSignedSysDrv)
                             {
-                                listView1.Items[num].Checked = true;
-                                listView1.Items[num].BackColor = Color.Gray;
+                                listView1.Items[bay].Checked = true;
+                                listView1.Items[bay].BackColor = Color.Gray;
                             }
                         }
                     }
-                    else if (num > i)
+                    else if (bay > i)
                     {                        
                         //No drive mounted in this bay: error mark (once)
                         if (listView1.Items[i].SubItems[listView1.Items[i].SubItems.Count - 1].Text != Language.m_lang.GetLangText("IDM_ListView_error"))
@@ -622,11 +622,11 @@ namespace RAIDBuilder
             listView1.Columns.Add(Language.m_lang.GetLangText("IDS_ListView_Disk"), 80, HorizontalAlignment.Left);
 
             // SCSI drive
-            string[] sze = this.GetSCSIDriveletter();
+            string[] letters = this.GetSCSIDriveletter();
             
             int nCnt=0;
 
-            foreach(string s in sze)
+            foreach(string s in letters)
             {
                 // Add the drive row
                 listView1.Items.Add(s, nCnt);
