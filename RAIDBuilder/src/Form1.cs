@@ -896,13 +896,13 @@ namespace RAIDBuilder
             }
 
             // MBR disks over 2TB can not be used
-            bool HDD_Chk = false;
+            bool isOver2TBMBR = false;
             for (int i = 0; i < isGPTTarget.Count; i++)
             {
                 // diskSize is in GB (GetSizeGB), so an MBR disk larger than 2000 GB is refused.
                 if (isGPTTarget[i] == false && diskSize[i] > 2000)
                 {
-                    HDD_Chk = true;
+                    isOver2TBMBR = true;
                     break;
                 }
             }
@@ -960,7 +960,7 @@ namespace RAIDBuilder
                 return true;
             }
 
-            if (HDD_Chk == true)
+            if (isOver2TBMBR == true)
             {
                 ProcessingDialog.Value = 10;
                 ProcessingDialog.Close();
@@ -1891,19 +1891,19 @@ namespace RAIDBuilder
             APPLOG("isRepairePrimary = " + isRepairePrimary);
 
             // MBR disks over 2TB can not be used
-            bool HDD_Chk = false;
+            bool isOver2TBMBR = false;
             for (int i = 0; i < isGPTTarget.Count; i++)
             {
                 if (isGPTTarget[i] == false)
                 {
                     if (diskSize[i] > 2000)
                     {
-                        HDD_Chk = true;
+                        isOver2TBMBR = true;
                         break;
                     }
                 }
             }
-            if (HDD_Chk == true)
+            if (isOver2TBMBR == true)
             {
                 // Error display of size.
                 ShowInformationDiag(Language.m_lang.GetLangText("IDM_CantUseOver2TBMBR_Err"));
