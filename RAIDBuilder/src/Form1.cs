@@ -1393,7 +1393,7 @@ namespace RAIDBuilder
             // Each disk is returned to basic with its own partition style and then made dynamic. A
             // simple volume of raidSize MB is then created on the first disk and mirrored onto the
             // second with add disk.
-            GetConvertString_Raid1(writer, target, targetIsGPT);
+            WriteConvertLines_Raid1(writer, target, targetIsGPT);
             writer.WriteLine("Select disk " + target[0]);
             writer.WriteLine("create volume simple size =" + raidSize);
             writer.WriteLine("add disk " + target[1]);
@@ -1413,7 +1413,7 @@ namespace RAIDBuilder
             }
             disks.Length = disks.Length - 1;
 
-            GetConvertString(writer, target);
+            WriteConvertLines(writer, target);
             writer.WriteLine("Select disk " + target[0]);
             // raidSize is the size used on each disk, in MB.
             writer.WriteLine("create volume raid disk=" + disks.ToString() + " size =" + raidSize);
@@ -1424,7 +1424,7 @@ namespace RAIDBuilder
 
         private void MakeScript_Span(TextWriter writer, List<string> target, ulong raidSize)
         {
-            GetConvertString(writer, target);
+            WriteConvertLines(writer, target);
             writer.WriteLine("Select disk " + target[0]);
             // No size is given, so the simple volume takes all free space on the first disk, and
             // each extend adds all free space on the next disk, in checked order.
@@ -1453,7 +1453,7 @@ namespace RAIDBuilder
             }
             disks.Length = disks.Length - 1;
 
-            GetConvertString(writer, target);
+            WriteConvertLines(writer, target);
             writer.WriteLine("Select disk " + target[0]);
             writer.WriteLine("create volume stripe disk=" + disks.ToString() + " size =" + raidSize);
             writer.WriteLine(GetFormatString());
@@ -1470,7 +1470,7 @@ namespace RAIDBuilder
         /// Unlike the mirror, these disks are made dynamic as they are and without noerr, so a
         /// failing conversion ends the script at that point.
         /// </summary>
-        private void GetConvertString(TextWriter writer, List<string> target)
+        private void WriteConvertLines(TextWriter writer, List<string> target)
         {
             foreach (string disk in target)
             {
@@ -1479,7 +1479,7 @@ namespace RAIDBuilder
             }
         }
 
-        private void GetConvertString_Raid1(TextWriter writer, List<string> target, List<bool> targetIsGPT)
+        private void WriteConvertLines_Raid1(TextWriter writer, List<string> target, List<bool> targetIsGPT)
         {
             for (int i = 0; i < target.Count; i++)
             {
