@@ -1855,13 +1855,13 @@ namespace RAIDBuilder
                 // All six lists are swapped together, so index 0 is always the system disk and
                 // index 1 the disk to rebuild. If neither disk holds the system drive, that case
                 // is refused further down whatever the order.
-                string i = diskpart_index[0];
+                string diskIndex = diskpart_index[0];
                 diskpart_index[0] = diskpart_index[1];
-                diskpart_index[1] = i;
+                diskpart_index[1] = diskIndex;
                 //Order of SCSI
-                int j = SCSI_index[0];
+                int bus = SCSI_index[0];
                 SCSI_index[0] = SCSI_index[1];
-                SCSI_index[1] = j;
+                SCSI_index[1] = bus;
                 bool b = isSystemTarget[0];
                 isSystemTarget[0] = isSystemTarget[1];
                 isSystemTarget[1] = b;
