@@ -13,15 +13,15 @@ namespace LorreRio
 		{
 			object result;
 
-			DataContractSerializer bf = new DataContractSerializer(target.GetType());
+			DataContractSerializer serializer = new DataContractSerializer(target.GetType());
 			var ms = new MemoryStream();
 
 			try
 			{
-				bf.WriteObject(ms, target);
+				serializer.WriteObject(ms, target);
 				// Rewinds the stream so reading starts at the written data.
 				ms.Position = 0;
-				result = bf.ReadObject(ms);
+				result = serializer.ReadObject(ms);
 
 				return result;
 			}
