@@ -11,8 +11,6 @@ namespace LorreRio
 		/// </summary>
 		public static object DeepCopy(this object target)
 		{
-			object result;
-
 			DataContractSerializer serializer = new DataContractSerializer(target.GetType());
 			var ms = new MemoryStream();
 
@@ -21,9 +19,7 @@ namespace LorreRio
 				serializer.WriteObject(ms, target);
 				// Rewinds the stream so reading starts at the written data.
 				ms.Position = 0;
-				result = serializer.ReadObject(ms);
-
-				return result;
+				return serializer.ReadObject(ms);
 			}
 			finally
 			{
