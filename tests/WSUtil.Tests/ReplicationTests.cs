@@ -186,7 +186,7 @@ namespace WSUtil.Tests
             Process.Start("chmod", "+x " + Root + "/rsync").WaitForExit();
             string path = RsyncSetting.Rsync_Path;
             RsyncSetting.Rsync_Path = Root + "/rsync";
-            Rsync rsync = new Rsync { Rsycn_flag = true };
+            Rsync rsync = new Rsync { Rsync_flag = true };
 
             Assert.True(rsync.Rsync_Execute("ok", 0, 0, text, data));
             Assert.False(rsync.Rsync_Execute("fail", 0, 0, text, data));

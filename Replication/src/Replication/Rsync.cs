@@ -33,7 +33,7 @@ namespace Replication
         /// Set true by OnStart and false by OnStop; while it is false the wait loop in
         /// Rsync_Execute kills a running rsync and no failure event is written.
         /// </summary>
-        public bool Rsycn_flag;
+        public bool Rsync_flag;
         public ErrorString EventStr = new ErrorString();
         public DataList Rsync_Data = new DataList();
 
@@ -129,7 +129,7 @@ namespace Replication
                     // Polls every 500 ms, so a stop request ends rsync within about half a second.
                     System.Threading.Thread.Sleep(500);
 
-                    if (Rsycn_flag == false)
+                    if (Rsync_flag == false)
                         p.Kill();
 
                     // Refresh makes HasExited re-read the process state on the next pass.
@@ -151,7 +151,7 @@ namespace Replication
             catch
             {
                 // 動作確認テストの場合は、メッセージ出力を行わない
-                if (Rsycn_flag == true)
+                if (Rsync_flag == true)
                     EventUtil.Error(EventStr.Error_Source_Names, EventStr.EventID_1000[16], 1016);
                 // Any exception from starting or watching the process counts as a failure, and the
                 // closing log entry is not written.
@@ -159,7 +159,7 @@ namespace Replication
             }
 
             // 動作確認テストの場合は、動作確認テストの結果を返す
-            if (Rsycn_flag == false)
+            if (Rsync_flag == false)
                 return true;
 
             // ログファイル作成(終了情報)

@@ -197,7 +197,7 @@ namespace Replication
             // The run flags are set before the threads start, so their loops find them already
             // true.
             Rep_Thre.thread_flag = true;
-            Rep_Thre.Rsync_obj.Rsycn_flag = true;
+            Rep_Thre.Rsync_obj.Rsync_flag = true;
             Rep_Thre.Rsync_Com.Sonar_flag = true;
 
             // Starts the one-second window that timer1_Elapsed measures.
@@ -364,7 +364,7 @@ namespace Replication
             Rep_Thre.thread_flag = false;
             // Clearing this first makes the rsync wait loop kill any running transfer, so the join
             // below can finish.
-            Rep_Thre.Rsync_obj.Rsycn_flag = false;
+            Rep_Thre.Rsync_obj.Rsync_flag = false;
             Rep_Thre.Rsync_Com.Sonar_flag = false;
 
             // スリープ終了
