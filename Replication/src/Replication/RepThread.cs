@@ -8,7 +8,7 @@ namespace RsyncModule
 {
     ///<remarks>
     /// Replication サービスの 2 つのスレッド<br/>
-    ///　QueueBuffer_Control：Queue1 の変更パスを同期の組に振り分け、待ちフラグ（Rsync_obj.Wait_flag のビット）を立てる<br/>
+    ///　QueueBuffer_Control：Path_Queue の変更パスを同期の組に振り分け、待ちフラグ（Rsync_obj.Wait_flag のビット）を立てる<br/>
     ///　Rsync_Control：待ちフラグの立った組ごとに rsync を実行し、リトライしても失敗した組を状態ファイルとパネルに通知する<br/>
     ///</remarks>
     class RepThread
@@ -16,7 +16,7 @@ namespace RsyncModule
         /// <value>同期の組</value>
         public DataList Thre_Data = new DataList();
         /// <value>変更のあったフルパス（FileSystemWatcher のイベントから）</value>
-        public Queue Queue1 = Queue.Synchronized(new Queue());
+        public Queue Path_Queue = Queue.Synchronized(new Queue());
         /// <value>作成・削除のイベントのあったフルパス（タイマーで消去）</value>
         public ArrayList Del_Make_Folder = ArrayList.Synchronized(new ArrayList());
         /// <value>作成・削除が続いている同期元フォルダ（タイマーで消去）</value>
@@ -42,19 +42,19 @@ namespace RsyncModule
         private ListFile Rep_List = new ListFile();
 
         ///<summary>
-        /// Queue1 からパスを取り出し、そのパスを含む同期元フォルダの組の待ちフラグを立てます<br/>
+        /// Path_Queue からパスを取り出し、そのパスを含む同期元フォルダの組の待ちフラグを立てます<br/>
         /// 作成・削除のパスの場合は Del_Make_flag を立て、その同期元フォルダを Top_Folder に加えます
         ///</summary>
         public void QueueBuffer_Control()
         {
             while (thread_flag)
             {
-                if (Queue1.Count == 0)
+                if (Path_Queue.Count == 0)
                 {
                     Thread.Sleep(100);
                     continue;
                 }
-                string path = (string)Queue1.Dequeue() + Path.DirectorySeparatorChar;
+                string path = (string)Path_Queue.Dequeue() + Path.DirectorySeparatorChar;
                 for (int i = 0; i < 32; i++)
                 {
                     string top = Thre_Data.Replication_List[i].My_Folder_Path;

@@ -219,7 +219,7 @@ namespace Replication
             try
             {
                 // リネームのイベントが発生した際はパス情報をバッファに格納する
-                Rep_Thre.Queue1.Enqueue(e.FullPath.ToString());
+                Rep_Thre.Path_Queue.Enqueue(e.FullPath.ToString());
             }
             catch (Exception err)
             {
@@ -240,7 +240,7 @@ namespace Replication
                 // the queue entry appears.
                 Flag_Set(e.FullPath.ToString());
                 // ディレクトリ削除のイベントが発生した際はパス情報をバッファに格納する
-                Rep_Thre.Queue1.Enqueue(e.FullPath.ToString());
+                Rep_Thre.Path_Queue.Enqueue(e.FullPath.ToString());
             }
             catch (Exception err)
             {
@@ -260,7 +260,7 @@ namespace Replication
                 // Same order as for delete: record the path first, then queue it.
                 Flag_Set(e.FullPath.ToString());
                 // ディレクトリ作成のイベントが発生した際はパス情報をバッファに格納する
-                Rep_Thre.Queue1.Enqueue(e.FullPath.ToString());
+                Rep_Thre.Path_Queue.Enqueue(e.FullPath.ToString());
 
             }
             catch (Exception err)
@@ -279,7 +279,7 @@ namespace Replication
             try
             {
                 // 変更のイベントが発生した際はパス情報をバッファに格納する
-                Rep_Thre.Queue1.Enqueue(e.FullPath.ToString());
+                Rep_Thre.Path_Queue.Enqueue(e.FullPath.ToString());
             }
             catch (Exception err)
             {
