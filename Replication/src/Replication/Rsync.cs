@@ -115,13 +115,13 @@ namespace Replication
                 this.output = p.StandardOutput;
 
                 // 標準出力ストリーム読み込み用オブジェクトの作成
-                Thread streammonitor1 = new Thread(this.Output_Stream_Read);
+                Thread outputMonitor = new Thread(this.Output_Stream_Read);
                 // 標準エラー出力ストリーム読み込み用オブジェクトの作成
-                Thread streammonitor2 = new Thread(this.Error_Stream_Read);
+                Thread errorMonitor = new Thread(this.Error_Stream_Read);
                 // 標準エラー出力のストリーム読み出しを開始
-                streammonitor2.Start();
+                errorMonitor.Start();
                 // 標準出力のストリーム読み出しを開始
-                streammonitor1.Start();
+                outputMonitor.Start();
 
                 // 使用しているプロセスが完了するまで待機
                 while (!p.HasExited)
@@ -136,12 +136,12 @@ namespace Replication
                     p.Refresh();
                 }
                 // 標準エラー読み込みスレッドが終了するまで待機
-                if (!streammonitor2.Join(200))
-                    streammonitor2.Abort();
+                if (!errorMonitor.Join(200))
+                    errorMonitor.Abort();
 
                 // 標準出力の読み込みスレッドが終了するまで待機
-                if (!streammonitor1.Join(200))
-                    streammonitor1.Abort();
+                if (!outputMonitor.Join(200))
+                    outputMonitor.Abort();
 
                 // Releases the redirected pipes and the process handle of this run.
                 this.error.Close();
