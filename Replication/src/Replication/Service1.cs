@@ -378,8 +378,7 @@ namespace Replication
             }
             catch (System.Exception econt)
             {
-                string EventError = econt.Message;
-                RsyncModule.EventUtil.Error(EventStr.Error_Source_Names, EventError, 5004);
+                RsyncModule.EventUtil.Error(EventStr.Error_Source_Names, econt.Message, 5004);
             }
 
             // バックグラウンド停止(5秒)
