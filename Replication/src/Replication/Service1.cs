@@ -316,11 +316,11 @@ namespace Replication
         ///同じ名称も監視対象がない場合にフラグを立てRsyncを動かす<br/>
         ///ディレクトリ削除の監視開始を設定するタイマーのスタート
         ///</summary>
-        ///<param name="strpt">フルパス情報</param>
+        ///<param name="path">フルパス情報</param>
         
-        private void Flag_Set(string strpt)
+        private void Flag_Set(string path)
         {
-            Rep_Thre.Del_Make_Folder.Add(strpt);
+            Rep_Thre.Del_Make_Folder.Add(path);
             // The first create or delete arms the timer; later events while it runs only add
             // paths.
             if (timer1.Enabled == false)
