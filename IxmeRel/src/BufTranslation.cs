@@ -521,13 +521,13 @@ namespace IxmeRel
 
                 BT_TEMP_INFORMATION[] tempInfo = new BT_TEMP_INFORMATION[num];
 
-                SugiWrapperLibrary.SUGI_TEMP_INFORMATION[] tempInfo_kiri = new SugiWrapperLibrary.SUGI_TEMP_INFORMATION[0];
+                SugiWrapperLibrary.SUGI_TEMP_INFORMATION[] tempInfo_sugi = new SugiWrapperLibrary.SUGI_TEMP_INFORMATION[0];
                 int retParam;
                 lock (syncDriver)
                 {
-                    retParam = sugiDriver.getTemperatureInformation(ref tempInfo_kiri);
+                    retParam = sugiDriver.getTemperatureInformation(ref tempInfo_sugi);
                 }
-                if ((retParam == 1) && (tempInfo_kiri.Count() != 0))
+                if ((retParam == 1) && (tempInfo_sugi.Count() != 0))
                 {
 
                     for (int i = 0; i < num; i++)
@@ -535,8 +535,8 @@ namespace IxmeRel
                         tempInfo[i].temp = 0;
                         tempInfo[i].location = BT_TEMP_LOCATION.TL_IGNORE;
 
-                        tempInfo[i].temp = tempInfo_kiri[i].temp;
-                        switch (tempInfo_kiri[i].location)
+                        tempInfo[i].temp = tempInfo_sugi[i].temp;
+                        switch (tempInfo_sugi[i].location)
                         {
                             case SugiWrapperLibrary.SUGI_TEMP_LOCATION.TL_CPU1:
                                 tempInfo[i].location = BT_TEMP_LOCATION.TL_CPU1;
@@ -774,21 +774,21 @@ namespace IxmeRel
 
                 BT_FAN_INFORMATION[] fanInfo = new BT_FAN_INFORMATION[num];
 
-                SugiWrapperLibrary.SUGI_FAN_SPD_INFORMATION[] fanInfo_kiri = new SugiWrapperLibrary.SUGI_FAN_SPD_INFORMATION[0];
+                SugiWrapperLibrary.SUGI_FAN_SPD_INFORMATION[] fanInfo_sugi = new SugiWrapperLibrary.SUGI_FAN_SPD_INFORMATION[0];
                 int retParam;
                 lock (syncDriver)
                 {
-                    retParam = sugiDriver.getFanInformation(ref fanInfo_kiri);
+                    retParam = sugiDriver.getFanInformation(ref fanInfo_sugi);
                 }
-                if ((retParam == 1) && (fanInfo_kiri.Count() != 0))
+                if ((retParam == 1) && (fanInfo_sugi.Count() != 0))
                 {
                     for (int i = 0; i < num; i++)
                     {
                         fanInfo[i].speed = 0;
                         fanInfo[i].location = BT_FAN_LOCATION.FL_IGNORE;
 
-                        fanInfo[i].speed = fanInfo_kiri[i].speed;
-                        switch (fanInfo_kiri[i].location)
+                        fanInfo[i].speed = fanInfo_sugi[i].speed;
+                        switch (fanInfo_sugi[i].location)
                         {
                             case SugiWrapperLibrary.SUGI_FAN_LOCATION.FL_SYSTEM1:
                                 fanInfo[i].location = BT_FAN_LOCATION.FL_SYSTEM1;
