@@ -115,17 +115,17 @@ namespace IxmeRel
             BufSettingFileLibrary.FeatureSettingFile featureSetting = new BufSettingFileLibrary.FeatureSettingFile();
 
             string key = "PLATFORM_TYPE";
-            string str3 = featureSetting.getValue(key, "Kiri");
-            if (str3 == "Kiri")
+            string value = featureSetting.getValue(key, "Kiri");
+            if (value == "Kiri")
             {
                 platformType = BT_NAS_PLATFORM.KIRI;
                 boardStr += "Kiri";
             }
-            else if (str3 == "Matsu")
+            else if (value == "Matsu")
             {
                 platformType = BT_NAS_PLATFORM.MATSU;
                 boardStr += "Matsu";
-            }else if(str3 == "Sugi")
+            }else if(value == "Sugi")
             {
                 platformType = BT_NAS_PLATFORM.SUGI;
                 boardStr += "Sugi";
@@ -169,8 +169,8 @@ namespace IxmeRel
             key = boardStr + "ModelName";
             modelName = featureSetting.getValue(key, "WS-XX/XX");
             key = boardStr + "MaxHdd";
-            str3 = featureSetting.getValue(key, "12");
-            maxHddCount = int.Parse(str3);
+            value = featureSetting.getValue(key, "12");
+            maxHddCount = int.Parse(value);
 
             hddLedBuffer = new HddLedStatusBuffer();
             hddLedBuffer.init(maxHddCount);
