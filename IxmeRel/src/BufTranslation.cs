@@ -972,8 +972,8 @@ namespace IxmeRel
 						fanSetStop = true;
 						break;
 					default:
-						string id = "invalid paramater! (" + _fan_speed.ToString() + ")";
-						BufAppLogLibrary.Logger.Error(id);
+						string msg = "invalid paramater! (" + _fan_speed.ToString() + ")";
+						BufAppLogLibrary.Logger.Error(msg);
 						return false;
 				}
 				int retParam;
@@ -1016,8 +1016,8 @@ namespace IxmeRel
                         speed = KiriWrapperLibrary.KIRI_FAN_SPEED.FS_LOWEST;
 						break;
 					default:
-						string id = "invalid paramater! (" + _fan_speed.ToString() + ")";
-						BufAppLogLibrary.Logger.Error(id);
+						string msg = "invalid paramater! (" + _fan_speed.ToString() + ")";
+						BufAppLogLibrary.Logger.Error(msg);
 						return false;
 				}
 				int retParam;
@@ -1061,8 +1061,8 @@ namespace IxmeRel
 						fanSetStop = true;
 						break;
 					default:
-						string id = "invalid paramater! (" + _fan_speed.ToString() + ")";
-						BufAppLogLibrary.Logger.Error(id);
+						string msg = "invalid paramater! (" + _fan_speed.ToString() + ")";
+						BufAppLogLibrary.Logger.Error(msg);
 						return false;
 				}
 				int retParam;
@@ -2280,8 +2280,8 @@ namespace IxmeRel
                 KiriWrapperLibrary.KIRI_HDD_LOCATION loc = BT2KIRI_HDD_LOCATION(_loc);
                 if (loc == KiriWrapperLibrary.KIRI_HDD_LOCATION.HL_IGNORE)
                 {
-                    string id = "invalid paramater! (" + _loc.ToString() + ")";
-                    BufAppLogLibrary.Logger.Error(id);
+                    string msg = "invalid paramater! (" + _loc.ToString() + ")";
+                    BufAppLogLibrary.Logger.Error(msg);
                     return false;
                 }
                 KiriWrapperLibrary.KIRI_HDD_ERR_LED sw = KiriWrapperLibrary.KIRI_HDD_ERR_LED.HEL_OFF;
@@ -2622,8 +2622,8 @@ namespace IxmeRel
 				MatsuWrapperLibrary.HDD_LOCATION loc = BT2MATSU_HDD_LOCATION(_loc);
 				if (loc == MatsuWrapperLibrary.HDD_LOCATION.HL_IGNORE)
 				{
-					string id = "invalid paramater! (" + _loc.ToString() + ")";
-					BufAppLogLibrary.Logger.Error(id);
+					string msg = "invalid paramater! (" + _loc.ToString() + ")";
+					BufAppLogLibrary.Logger.Error(msg);
 					return false;
 				}
                 MatsuWrapperLibrary.HDD_POWER sw = MatsuWrapperLibrary.HDD_POWER.HP_POWER_OFF;
@@ -2653,8 +2653,8 @@ namespace IxmeRel
 				KiriWrapperLibrary.KIRI_HDD_LOCATION loc = BT2KIRI_HDD_LOCATION(_loc);
 				if (loc == KiriWrapperLibrary.KIRI_HDD_LOCATION.HL_IGNORE)
 				{
-					string id = "invalid paramater! (" + _loc.ToString() + ")";
-					BufAppLogLibrary.Logger.Error(id);
+					string msg = "invalid paramater! (" + _loc.ToString() + ")";
+					BufAppLogLibrary.Logger.Error(msg);
 					return false;
 				}
 				KiriWrapperLibrary.KIRI_HDD_POWER sw = KiriWrapperLibrary.KIRI_HDD_POWER.HP_POWER_OFF;
@@ -2684,8 +2684,8 @@ namespace IxmeRel
                 SugiWrapperLibrary.SUGI_HDD_LOCATION loc = BT2SUGI_HDD_LOCATION(_loc);
                 if (loc == SugiWrapperLibrary.SUGI_HDD_LOCATION.HL_IGNORE)
                 {
-                    string id = "invalid paramater! (" + _loc.ToString() + ")";
-                    BufAppLogLibrary.Logger.Error(id);
+                    string msg = "invalid paramater! (" + _loc.ToString() + ")";
+                    BufAppLogLibrary.Logger.Error(msg);
                     return false;
                 }
                 SugiWrapperLibrary.SUGI_HDD_POWER sw = SugiWrapperLibrary.SUGI_HDD_POWER.HP_POWER_OFF;
