@@ -3162,7 +3162,6 @@ namespace IxmeRel
 
         public void imhereControlThread(Object _obj)
         {
-            _ = (BufTranslation)_obj;
             if (nowImHere == false) return;
 
             lock (syncImHere)
