@@ -3166,7 +3166,7 @@ namespace IxmeRel
 
             lock (syncImHere)
             {
-                if (imHereCount < (6 * ini_imhere_loop_count))
+                if (imHereCount < (HddLedStatusBuffer.IMHERE_PATTERN_COUNT * ini_imhere_loop_count))
                 {
                     hddLedBuffer.scroll_imhere_pattern();
                     updateAllLed(maxHddCount, hddLedBuffer.ImhereStatus);
