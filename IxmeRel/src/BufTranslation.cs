@@ -833,7 +833,7 @@ namespace IxmeRel
                 return result;
             }
 
-            UInt32[] uArry = new UInt32[max];
+            UInt32[] fanSpeeds = new UInt32[max];
 
             foreach (BT_FAN_INFORMATION i in info)
             {
@@ -929,11 +929,11 @@ namespace IxmeRel
 
                 if (index != -1)
                 {
-                    uArry[index] = i.speed;
+                    fanSpeeds[index] = i.speed;
                 }
             }
 
-            _strFs = BufTranslationEncode.Encode_FanSpeed(uArry);
+            _strFs = BufTranslationEncode.Encode_FanSpeed(fanSpeeds);
 
             BufAppLogLibrary.Logger.Debug(_strFs);
 
