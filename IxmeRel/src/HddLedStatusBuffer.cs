@@ -147,34 +147,34 @@ namespace IxmeRel
                 switch (_pos)
                 {
                     case 0:
-                        led_status_imhere[(0)].error = true;
-                        led_status_imhere[(4)].error = true;
-                        led_status_imhere[(8)].error = true;
+                        led_status_imhere[0].error = true;
+                        led_status_imhere[4].error = true;
+                        led_status_imhere[8].error = true;
                         break;
                     case 1:
-                        led_status_imhere[(1)].error = true;
-                        led_status_imhere[(5)].error = true;
-                        led_status_imhere[(9)].error = true;
+                        led_status_imhere[1].error = true;
+                        led_status_imhere[5].error = true;
+                        led_status_imhere[9].error = true;
                         break;
                     case 2:
-                        led_status_imhere[(2)].error = true;
-                        led_status_imhere[(6)].error = true;
-                        led_status_imhere[(10)].error = true;
+                        led_status_imhere[2].error = true;
+                        led_status_imhere[6].error = true;
+                        led_status_imhere[10].error = true;
                         break;
                     case 3:
-                        led_status_imhere[(3)].error = true;
-                        led_status_imhere[(7)].error = true;
-                        led_status_imhere[(11)].error = true;
+                        led_status_imhere[3].error = true;
+                        led_status_imhere[7].error = true;
+                        led_status_imhere[11].error = true;
                         break;
                     case 4:
-                        led_status_imhere[(2)].error = true;
-                        led_status_imhere[(6)].error = true;
-                        led_status_imhere[(10)].error = true;
+                        led_status_imhere[2].error = true;
+                        led_status_imhere[6].error = true;
+                        led_status_imhere[10].error = true;
                         break;
                     case 5:
-                        led_status_imhere[(1)].error = true;
-                        led_status_imhere[(5)].error = true;
-                        led_status_imhere[(9)].error = true;
+                        led_status_imhere[1].error = true;
+                        led_status_imhere[5].error = true;
+                        led_status_imhere[9].error = true;
                         break;
                     default:
                         break;
