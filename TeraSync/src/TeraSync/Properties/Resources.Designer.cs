@@ -22,8 +22,7 @@ namespace TeraSync.Properties
         {
             get
             {
-                object obj2 = ResourceManager.GetObject("AddHS", resourceCulture);
-                return (Bitmap) obj2;
+                return (Bitmap) ResourceManager.GetObject("AddHS", resourceCulture);
             }
         }
 
@@ -31,8 +30,7 @@ namespace TeraSync.Properties
         {
             get
             {
-                object obj2 = ResourceManager.GetObject("AddTableHS", resourceCulture);
-                return (Bitmap) obj2;
+                return (Bitmap) ResourceManager.GetObject("AddTableHS", resourceCulture);
             }
         }
 
@@ -40,8 +38,7 @@ namespace TeraSync.Properties
         {
             get
             {
-                object obj2 = ResourceManager.GetObject("DeleteFolderHS", resourceCulture);
-                return (Bitmap) obj2;
+                return (Bitmap) ResourceManager.GetObject("DeleteFolderHS", resourceCulture);
             }
         }
 
@@ -49,8 +46,7 @@ namespace TeraSync.Properties
         {
             get
             {
-                object obj2 = ResourceManager.GetObject("DeleteHS", resourceCulture);
-                return (Bitmap) obj2;
+                return (Bitmap) ResourceManager.GetObject("DeleteHS", resourceCulture);
             }
         }
 
@@ -58,8 +54,7 @@ namespace TeraSync.Properties
         {
             get
             {
-                object obj2 = ResourceManager.GetObject("EditTableHS", resourceCulture);
-                return (Bitmap) obj2;
+                return (Bitmap) ResourceManager.GetObject("EditTableHS", resourceCulture);
             }
         }
 
@@ -67,8 +62,7 @@ namespace TeraSync.Properties
         {
             get
             {
-                object obj2 = ResourceManager.GetObject("NewFolderHS", resourceCulture);
-                return (Bitmap) obj2;
+                return (Bitmap) ResourceManager.GetObject("NewFolderHS", resourceCulture);
             }
         }
 
@@ -76,8 +70,7 @@ namespace TeraSync.Properties
         {
             get
             {
-                object obj2 = ResourceManager.GetObject("refresh", resourceCulture);
-                return (Bitmap) obj2;
+                return (Bitmap) ResourceManager.GetObject("refresh", resourceCulture);
             }
         }
 
