@@ -51,9 +51,9 @@ namespace TeraSync
             this.timer1 = new System.Windows.Forms.Timer(this.components);
             base.SuspendLayout();
             this.label1.AutoSize = true;
-            this.label1.Location = new Point(0x2a, 0x22);
+            this.label1.Location = new Point(42, 34);
             this.label1.Name = "label1";
-            this.label1.Size = new Size(0x47, 12);
+            this.label1.Size = new Size(71, 12);
             this.label1.TabIndex = 0;
             this.label1.Text = "Please Wait...";
             this.timer1.Tick += new EventHandler(this.timer1_Tick);
@@ -61,14 +61,14 @@ namespace TeraSync
             base.AutoScaleMode = AutoScaleMode.Font;
             base.AutoSizeMode = AutoSizeMode.GrowAndShrink;
             base.CausesValidation = false;
-            base.ClientSize = new Size(0xc0, 0x54);
+            base.ClientSize = new Size(192, 84);
             base.ControlBox = false;
             base.Controls.Add(this.label1);
             base.FormBorderStyle = FormBorderStyle.SizableToolWindow;
             base.MaximizeBox = false;
-            this.MaximumSize = new Size(200, 0x5c);
+            this.MaximumSize = new Size(200, 92);
             base.MinimizeBox = false;
-            this.MinimumSize = new Size(200, 0x5c);
+            this.MinimumSize = new Size(200, 92);
             base.Name = "DlgWait_ls_sonar";
             base.ShowIcon = false;
             base.ShowInTaskbar = false;
@@ -110,13 +110,13 @@ namespace TeraSync
                     }
                 }
                 // Polls every 500 ms until the service reports Stopped or a Stop has failed. If it
-                // is seen Running again, it waits 3000 ms (0xbb8) and asks it to stop once more.
+                // is seen Running again, it waits 3000 ms and asks it to stop once more.
                 while (this.error && controller.Status != ServiceControllerStatus.Stopped)
                 {
                     controller.Refresh();
                     if (controller.Status == ServiceControllerStatus.Running)
                     {
-                        Thread.Sleep(0xbb8);
+                        Thread.Sleep(3000);
                         try
                         {
                             controller.Stop();
