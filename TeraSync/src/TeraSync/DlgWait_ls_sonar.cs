@@ -178,7 +178,6 @@ namespace TeraSync
             // empty.
             if (dataList.ls_sonar_drive(null, true))
             {
-                MethodInvoker method = null;
                 string ErrorIP = null;
                 foreach (string addr in ipaddresslist)
                 {
@@ -191,27 +190,18 @@ namespace TeraSync
                 }
                 if (ErrorIP != null)
                 {
-                    if (method == null)
-                    {
-                        method = delegate {
-                            MessageBox.Show(this, this.cLanguage.GetLangText("Msg_Error_03") + ErrorIP, this.cLanguage.GetLangText("Msg_Title_Error"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                        };
-                    }
-                    base.Invoke(method);
+                    base.Invoke(new MethodInvoker(delegate {
+                        MessageBox.Show(this, this.cLanguage.GetLangText("Msg_Error_03") + ErrorIP, this.cLanguage.GetLangText("Msg_Title_Error"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    }));
                 }
                 // IPaddress is filled only here, after the probes.
                 dataList.lslist_read(ref this.IPaddress);
             }
             else
             {
-                MethodInvoker method2 = null;
-                if (method2 == null)
-                {
-                    method2 = delegate {
-                        MessageBox.Show(this, this.cLanguage.GetLangText("Msg_Error_03"), this.cLanguage.GetLangText("Msg_Title_Error"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                    };
-                }
-                base.Invoke(method2);
+                base.Invoke(new MethodInvoker(delegate {
+                    MessageBox.Show(this, this.cLanguage.GetLangText("Msg_Error_03"), this.cLanguage.GetLangText("Msg_Title_Error"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                }));
             }
             this.Thread_flag = false;
         }
@@ -228,14 +218,9 @@ namespace TeraSync
             {
                 if (!dataList.ls_sonar_drive(info.m_StrIPaddress, false))
                 {
-                    MethodInvoker method = null;
-                    if (method == null)
-                    {
-                        method = delegate {
-                            MessageBox.Show(this, this.cLanguage.GetLangText("Msg_Error_03") + "\r\nIP:" + info.m_StrIPaddress, this.cLanguage.GetLangText("Msg_Title_Error"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                        };
-                    }
-                    base.Invoke(method);
+                    base.Invoke(new MethodInvoker(delegate {
+                        MessageBox.Show(this, this.cLanguage.GetLangText("Msg_Error_03") + "\r\nIP:" + info.m_StrIPaddress, this.cLanguage.GetLangText("Msg_Title_Error"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    }));
                 }
             }
             // backUp must be set before Start_Thread(true), because it is read here on the worker
