@@ -334,9 +334,9 @@ namespace TeraSync
 							// only when the last row finished without an abort.
 							thread_flag = false;
 						}
-						catch (Exception e3)
+						catch (Exception ex)
 						{
-							MessageBox.Show(cLanguage.GetLangText("Msg_Error_37") + "\r\n" + e3.Message, cLanguage.GetLangText("Msg_Title_Error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+							MessageBox.Show(cLanguage.GetLangText("Msg_Error_37") + "\r\n" + ex.Message, cLanguage.GetLangText("Msg_Title_Error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
 						}
 					});
 				}
@@ -837,9 +837,9 @@ namespace TeraSync
 						{
 							// An index list starting with -1 means the error applies to every
 							// listed row. Otherwise the rows keep their current text.
-							for (int lineloop2 = 0; lineloop2 < Repli_Set_cnt; lineloop2++)
+							for (int row = 0; row < Repli_Set_cnt; row++)
 							{
-								m_GridReplicationList.Rows[lineloop2].Cells[0].Value = cLanguage.GetLangText("Status_ReplicationSyncError");
+								m_GridReplicationList.Rows[row].Cells[0].Value = cLanguage.GetLangText("Status_ReplicationSyncError");
 							}
 						}
 						return;
@@ -854,12 +854,12 @@ namespace TeraSync
 					if (ret == true)
 					{
 						//エラーのあった行の文字列を書き換え
-						for (int lineloop2 = 0; lineloop2 < Repli_Set_cnt; lineloop2++)
+						for (int row = 0; row < Repli_Set_cnt; row++)
 						{
 							// errorIndexlist holds zero-based grid row indexes.
-							if (errorIndexlist.Contains(lineloop2) == true)
+							if (errorIndexlist.Contains(row) == true)
 							{
-								m_GridReplicationList.Rows[lineloop2].Cells[0].Value = cLanguage.GetLangText("Status_ReplicationSyncError");
+								m_GridReplicationList.Rows[row].Cells[0].Value = cLanguage.GetLangText("Status_ReplicationSyncError");
 							}
 						}
 						return;
@@ -875,9 +875,9 @@ namespace TeraSync
 					}
 				}
 			}
-			catch (Exception e3)
+			catch (Exception ex)
 			{
-				MessageBox.Show(cLanguage.GetLangText("Msg_Error_37") + "\r\n" + e3.Message, cLanguage.GetLangText("Msg_Title_Error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+				MessageBox.Show(cLanguage.GetLangText("Msg_Error_37") + "\r\n" + ex.Message, cLanguage.GetLangText("Msg_Title_Error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
 				timerReadFile.Enabled = false;
 			}
 		}
@@ -1251,16 +1251,16 @@ namespace TeraSync
 		{
 			//ls -sonar 発行
 			List<IpAddressPare> Detectedlist = new List<IpAddressPare>();
-			DataList d1 = new DataList(cLanguage);
-			d1.lslist_read(ref Detectedlist);
+			DataList dataList = new DataList(cLanguage);
+			dataList.lslist_read(ref Detectedlist);
 			foreach (IpAddressPare ip in Detectedlist)
 			{
-				if (!d1.ls_sonar_drive(ip.m_StrIPaddress, false))
+				if (!dataList.ls_sonar_drive(ip.m_StrIPaddress, false))
 				{
 					MessageBox.Show(cLanguage.GetLangText("Msg_Error_03") + "\r\nIP:" + ip.m_StrIPaddress, cLanguage.GetLangText("Msg_Title_Error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
 				}
 			}
-			d1.dstlist_read(ref Host_Folder, Detectedlist, backUp);
+			dataList.dstlist_read(ref Host_Folder, Detectedlist, backUp);
 		}
 
 		/// <summary>
@@ -1432,10 +1432,9 @@ namespace TeraSync
 							}
 
 						}
-						catch (Exception e4)
+						catch (Exception ex)
 						{
-							string exceptiontext = e4.Message;
-							RsyncModule.EventUtil.Error(EventStr.Error_Source_Names, EventStr.EventID_5000[4] + "\r\n" + exceptiontext, 5004);
+							RsyncModule.EventUtil.Error(EventStr.Error_Source_Names, EventStr.EventID_5000[4] + "\r\n" + ex.Message, 5004);
 						}
 
 						m_ProgBarReplication.Style = ProgressBarStyle.Blocks;
@@ -1454,9 +1453,9 @@ namespace TeraSync
 					}
 				}
 			}
-			catch (Exception e3)
+			catch (Exception ex)
 			{
-				MessageBox.Show(cLanguage.GetLangText("Msg_Error_37") + "\r\n" + e3.Message, cLanguage.GetLangText("Msg_Title_Error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+				MessageBox.Show(cLanguage.GetLangText("Msg_Error_37") + "\r\n" + ex.Message, cLanguage.GetLangText("Msg_Title_Error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 		}
 
@@ -1571,14 +1570,14 @@ namespace TeraSync
 
 			if (thread_flag == false)
 			{
-				DataGridView dgview1 = (DataGridView)sender;
+				DataGridView dgv = (DataGridView)sender;
 				//ステータス列は対象外
-				if (dgview1.CurrentCell.ColumnIndex < 1)
+				if (dgv.CurrentCell.ColumnIndex < 1)
 				{
 					// Column 0 is status text and is not an edit.
 					return;
 				}
-				string oldValue = (string)dgview1.CurrentCell.Value;
+				string oldValue = (string)dgv.CurrentCell.Value;
 				string newValue = (string)e.FormattedValue;
 				if (oldValue == null)
 				{
@@ -1592,13 +1591,13 @@ namespace TeraSync
 				{
 					// Index 30 is the 31st row. It is marked only when new rows are off, that is,
 					// when it is a real entry rather than the row just before the placeholder.
-					if (dgview1.CurrentRow.Index != 30)
+					if (dgv.CurrentRow.Index != 30)
 					{
-						m_GridReplicationList.Rows[dgview1.CurrentRow.Index].Cells[0].Value = cLanguage.GetLangText("Status_ReplicationEdit");
+						m_GridReplicationList.Rows[dgv.CurrentRow.Index].Cells[0].Value = cLanguage.GetLangText("Status_ReplicationEdit");
 					}
-					else if (!dgview1.AllowUserToAddRows)
+					else if (!dgv.AllowUserToAddRows)
 					{
-						m_GridReplicationList.Rows[dgview1.CurrentRow.Index].Cells[0].Value = cLanguage.GetLangText("Status_ReplicationEdit");
+						m_GridReplicationList.Rows[dgv.CurrentRow.Index].Cells[0].Value = cLanguage.GetLangText("Status_ReplicationEdit");
 					}
 
 					// The status timer would overwrite the edited marker. Resync stays disabled
@@ -1823,7 +1822,7 @@ namespace TeraSync
 		/// </summary>
 		private bool m_Replication_Write()
 		{
-			DataList d1 = new DataList(cLanguage);
+			DataList dataList = new DataList(cLanguage);
 			List<BackupFolderPare> BackupFolderList = new List<BackupFolderPare>();
 
 			string srcPath = "";
@@ -1863,22 +1862,22 @@ namespace TeraSync
 			{
 
 				//書き込む前に、書き込める内容かどうか
-				if (!d1.WindowsPath_Check(BackupFolderList))
+				if (!dataList.WindowsPath_Check(BackupFolderList))
 				{
 					return false;
 				}
 				//書き込む前に、送信先の重複確認
-				if (!d1.DuplicateTarget_Check(BackupFolderList))
+				if (!dataList.DuplicateTarget_Check(BackupFolderList))
 				{
 					return false;
 				}
 				//除外制御
-				if (!d1.Exclude_Control(BackupFolderList))
+				if (!dataList.Exclude_Control(BackupFolderList))
 				{
 					return false;
 				}
 				//除外制御ファイル作成
-				if (!d1.Exclude_MakeFile())
+				if (!dataList.Exclude_MakeFile())
 				{
 					return false;
 				}
@@ -1890,11 +1889,11 @@ namespace TeraSync
 				}
 
 				//エラー分類結果リスト消去
-				d1.ErrorListClear();
+				dataList.ErrorListClear();
 
 
 				//書き込み実行
-				return d1.Replication_List_Write(BackupFolderList);
+				return dataList.Replication_List_Write(BackupFolderList);
 
 
 			}
@@ -2050,8 +2049,8 @@ namespace TeraSync
 
 		private void m_GridReplicationList_CellEnter(object sender, DataGridViewCellEventArgs e)
 		{
-			DataGridView dgview1 = (DataGridView)sender;
-			if (dgview1.SelectedCells.Count != 1) return;
+			DataGridView dgv = (DataGridView)sender;
+			if (dgv.SelectedCells.Count != 1) return;
 
 			if (e.ColumnIndex == 2)
 			{
