@@ -562,8 +562,7 @@ namespace TeraSync
 
 			foreach (string ip in IpAddress)
 			{
-				ListViewItem lvitem = new ListViewItem();
-				lvitem = new ListViewItem(ip);
+				ListViewItem lvitem = new ListViewItem(ip);
 				m_LstTargetIpList.Items.Add(lvitem);
 				m_LstTargetIpList.Update();
 			}
@@ -604,9 +603,8 @@ namespace TeraSync
 			{
 				if (m_ListObj.BackupTask_List[i].TaskName != null)
 				{
-					ListViewItem lv = new ListViewItem();
 					TaskScheduler task = new TaskScheduler();
-					lv = new ListViewItem(m_ListObj.BackupTask_List[i].TaskName);
+					ListViewItem lv = new ListViewItem(m_ListObj.BackupTask_List[i].TaskName);
 						// An unknown schedule or rsync mode leaves that sub-item empty.
 						string chk = null;
 						switch (m_ListObj.BackupTask_List[i].Schedul_Mode)
@@ -1132,8 +1130,7 @@ namespace TeraSync
 				}
 
 				//リストに追加
-				ListViewItem lvitem = new ListViewItem();
-				lvitem = new ListViewItem(dlgobj.Set_IpAddress);
+				ListViewItem lvitem = new ListViewItem(dlgobj.Set_IpAddress);
 				m_LstTargetIpList.Items.Add(lvitem);
 				m_LstTargetIpList.Update();
 			}
@@ -1227,8 +1224,7 @@ namespace TeraSync
 
 
 			//リストを消去
-			List<IpAddressPare> Detectedlist = new List<IpAddressPare>();
-			Detectedlist = ls_sonarObj.IPaddress;
+			List<IpAddressPare> Detectedlist = ls_sonarObj.IPaddress;
 
 			if (m_LstDetectedList.Items.Count > 0)
 			{
@@ -1238,8 +1234,7 @@ namespace TeraSync
 			//探索結果リストビュー更新
 			foreach (IpAddressPare ip in Detectedlist)
 			{
-				ListViewItem lvitem = new ListViewItem();
-				lvitem = new ListViewItem(ip.m_StrHostName);
+				ListViewItem lvitem = new ListViewItem(ip.m_StrHostName);
 				lvitem.SubItems.Add(ip.m_StrIPaddress);
 				m_LstDetectedList.Items.Add(lvitem);
 				m_LstDetectedList.Update();
