@@ -257,8 +257,8 @@ namespace TeraSync
         /// <param name="e"></param>
         private void m_CboRunningUnitList_SelectedIndexChanged(object sender, EventArgs e)
         {
-            int SName = this.m_CboRunningUnitList.SelectedIndex;
-            switch (SName)
+            int runningUnit = this.m_CboRunningUnitList.SelectedIndex;
+            switch (runningUnit)
             {
                 case (int)BackupTask.JOBUNIT.RUN_DAY:
                     // Clear only detaches the previous control. The four schedule controls last
@@ -866,9 +866,9 @@ namespace TeraSync
             // it partly updated.
             error_case = (int)DlgError.ERROR_NO_ERROR;
 
-            var index = System.Environment.UserName; // Windowsの指定ユーザ名が入る
+            var user = System.Environment.UserName; // Windowsの指定ユーザ名が入る
             var domain = System.Environment.UserDomainName; // Windowsの現在のログインユーザが属するドメインが入る
-            this.m_DataObj.userName = domain + @"\" + index;
+            this.m_DataObj.userName = domain + @"\" + user;
 
             // Only catches the case where both user and domain are empty, which leaves the bare
             // separator.
