@@ -204,8 +204,8 @@ namespace TeraSync
 				m_BtnOk.Text = cLanguage.GetLangTextByID(textId);
 				m_BtnOk.Top = posTop;
 				m_BtnOk.Left = posLeft;
-				m_BtnOk.Width = (int)cLanguage.GetLangRectWidthByID(textId);
-				m_BtnOk.Height = (int)cLanguage.GetLangRectHeightByID(textId);
+				m_BtnOk.Width = cLanguage.GetLangRectWidthByID(textId);
+				m_BtnOk.Height = cLanguage.GetLangRectHeightByID(textId);
 			}
 			textId = cLanguage.GetLangTextID("Bottun_SetPass");
 			if (textId != -1)
@@ -217,8 +217,8 @@ namespace TeraSync
 				m_BtnBackupSearchPassword.Text = cLanguage.GetLangTextByID(textId);
 				m_BtnBackupSearchPassword.Top = posTop;
 				m_BtnBackupSearchPassword.Left = posLeft;
-				m_BtnBackupSearchPassword.Width = (int)cLanguage.GetLangRectWidthByID(textId);
-				m_BtnBackupSearchPassword.Height = (int)cLanguage.GetLangRectHeightByID(textId);
+				m_BtnBackupSearchPassword.Width = cLanguage.GetLangRectWidthByID(textId);
+				m_BtnBackupSearchPassword.Height = cLanguage.GetLangRectHeightByID(textId);
 			}
 			this.ResumeLayout(false);
 

@@ -167,8 +167,8 @@ namespace TeraSync
                 m_BtnOk.Top = layout_top_pixel;
                 m_BtnOk.Left = layout_left_pixel;
                 // Width and height are used as given, without scaling.
-                m_BtnOk.Width = (int)cLanguage.GetLangRectWidthByID(text_key);
-                m_BtnOk.Height = (int)cLanguage.GetLangRectHeightByID(text_key);
+                m_BtnOk.Width = cLanguage.GetLangRectWidthByID(text_key);
+                m_BtnOk.Height = cLanguage.GetLangRectHeightByID(text_key);
             }
 
             text_key = cLanguage.GetLangTextID("Bottun_BackupTask_Close");
@@ -183,8 +183,8 @@ namespace TeraSync
                 m_BtnCancel.Text = cLanguage.GetLangTextByID(text_key);
                 m_BtnCancel.Top = layout_top_pixel;
                 m_BtnCancel.Left = layout_left_pixel;
-                m_BtnCancel.Width = (int)cLanguage.GetLangRectWidthByID(text_key);
-                m_BtnCancel.Height = (int)cLanguage.GetLangRectHeightByID(text_key);
+                m_BtnCancel.Width = cLanguage.GetLangRectWidthByID(text_key);
+                m_BtnCancel.Height = cLanguage.GetLangRectHeightByID(text_key);
             }
 
             // レイアウト影響処理再開
@@ -340,8 +340,8 @@ namespace TeraSync
             this.m_CboRunningUnitList.SelectedIndex = this.m_DataObj.TaskMode;
             // Setting SelectedIndex above swaps in the matching schedule control. NumericUpDown
             // throws if a stored hour or minute lies outside 0-23 or 0-59.
-            this.m_NumStartHour.Value = (Decimal)this.m_DataObj.ExecuteHour;
-            this.m_NumStartMinute.Value = (Decimal)this.m_DataObj.ExecuteMinute;
+            this.m_NumStartHour.Value = this.m_DataObj.ExecuteHour;
+            this.m_NumStartMinute.Value = this.m_DataObj.ExecuteMinute;
 
             int WeekIdx, i;
             string join_str;
