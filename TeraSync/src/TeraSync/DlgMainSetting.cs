@@ -1771,9 +1771,9 @@ namespace TeraSync
 							Repli_Set_cnt = m_GridReplicationList.RowCount;
 						}
 					}
-					// A true error flag from the wait dialog marks every row as synchronising and
-					// clears the LCD. Otherwise every row shows stopped.
-					if (ls_sonarObj.error == true)
+					// A restart that the wait dialog reports as succeeded marks every row as
+					// synchronising and clears the LCD. Otherwise every row shows stopped.
+					if (ls_sonarObj.restartSucceeded == true)
 					{
 						for (int i = 0; i < Repli_Set_cnt; i++)
 						{

@@ -15,7 +15,7 @@ namespace TeraSync
     {
         private IContainer components;
         private LanguageXML.CLanguage cLanguage;
-        public bool error;
+        public bool restartSucceeded;
         private Label label1;
         public List<HostIpAddressPare> Host_Folder;
         public List<IpAddressPare> IPaddress;
@@ -81,7 +81,7 @@ namespace TeraSync
         public void ReStart_Thread()
         {
             // Starts true; each failed Stop or Start below, or any other exception, sets it false.
-            this.error = true;
+            this.restartSucceeded = true;
             this.Wait_thread = new System.Threading.Thread(new ThreadStart(this.Service_ReStart));
             // The worker's Invoke needs the dialog's handle, which ShowDialog would make only later.
             this.CreateHandle();
@@ -104,14 +104,14 @@ namespace TeraSync
                         // Invoke runs the message box on the UI thread and blocks this worker
                         // until the user dismisses it.
                         base.Invoke(new MethodInvoker(delegate {
-                            this.error = false;
+                            this.restartSucceeded = false;
                             MessageBox.Show(this, this.cLanguage.GetLangText("Msg_Error_04"), this.cLanguage.GetLangText("Msg_Title_Error"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                         }));
                     }
                 }
                 // Polls every 500 ms until the service reports Stopped or a Stop has failed. If it
                 // is seen Running again, it waits 3000 ms and asks it to stop once more.
-                while (this.error && controller.Status != ServiceControllerStatus.Stopped)
+                while (this.restartSucceeded && controller.Status != ServiceControllerStatus.Stopped)
                 {
                     controller.Refresh();
                     if (controller.Status == ServiceControllerStatus.Running)
@@ -124,7 +124,7 @@ namespace TeraSync
                         catch
                         {
                             base.Invoke(new MethodInvoker(delegate {
-                                this.error = false;
+                                this.restartSucceeded = false;
                                 MessageBox.Show(this, this.cLanguage.GetLangText("Msg_Error_04"), this.cLanguage.GetLangText("Msg_Title_Error"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                             }));
                         }
@@ -140,7 +140,7 @@ namespace TeraSync
                 catch
                 {
                     base.Invoke(new MethodInvoker(delegate {
-                        this.error = false;
+                        this.restartSucceeded = false;
                         MessageBox.Show(this, this.cLanguage.GetLangText("Msg_Error_05"), this.cLanguage.GetLangText("Msg_Title_Error"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     }));
                 }
@@ -158,7 +158,7 @@ namespace TeraSync
             }
             catch (Exception exception)
             {
-                this.error = false;
+                this.restartSucceeded = false;
                 MessageBox.Show(this.cLanguage.GetLangText("Msg_Error_37") + "\r\n" + exception.Message, this.cLanguage.GetLangText("Msg_Title_Error"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
             this.Thread_flag = false;
